@@ -1,6 +1,5 @@
 using System.Windows.Forms;
 using Velneto.RISr2.r2Dashboard.Interfaces;
-using Velneto.RISr2.r2Common.Culture;
 using System.ComponentModel;
 using Velneto.RISr2.Lib.Dashboard;
 
