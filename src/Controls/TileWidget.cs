@@ -217,7 +217,7 @@ namespace Velneto.RISr2.r2Dashboard.Controls
             // The appearance button is hidden while the no-data or error panel is showing.
             // ToggleLoading(false) shows it again after the next successful load.
             ubAppearanceSettings.Visible = false;
-            errorPictureBox.Image = Resources.NoDataToShow;
+            errorPictureBox.Image = Properties.Resources.NoDataToShow;
             lblError.Text = mNoDataMessage;
             // The error panel and the widget panel share one docked area, so BringToFront decides
             // which one is visible. ToggleLoading(false) brings the widget panel back.
@@ -238,7 +238,7 @@ namespace Velneto.RISr2.r2Dashboard.Controls
             LoadingPanel.Visible = false;
             LoadingPanel.SendToBack();
             ubAppearanceSettings.Visible = false;
-            errorPictureBox.Image = Resources.ErrorLoadingWidget;
+            errorPictureBox.Image = Properties.Resources.ErrorLoadingWidget;
             lblError.Text = mErrorGettingDataMessage;
             pnlErrorPicture.BringToFront();
             mRefreshTimer.Stop();
@@ -306,9 +306,9 @@ namespace Velneto.RISr2.r2Dashboard.Controls
         {
             IsFilterLocked = SetLocked;
             if (SetLocked)
-                btnFilters.Appearance.ImageBackground = Resources.FunnelLock_24;
+                btnFilters.Appearance.ImageBackground = Properties.Resources.FunnelLock_24;
             else
-                btnFilters.Appearance.ImageBackground = Resources.funnel_24;
+                btnFilters.Appearance.ImageBackground = Properties.Resources.funnel_24;
                 
         }
 

@@ -177,7 +177,7 @@ namespace Velneto.RISr2.r2Dashboard.Controls
             cbxDrillDownWorklist.DataSource = dv;
             
             // This is set after binding so the default name can match an item in the bound list.
-            cbxDrillDownWorklist.Text = Resources.DrillDownDefaultWorklistName;
+            cbxDrillDownWorklist.Text = Properties.Resources.DrillDownDefaultWorklistName;
 
             // The control starts with no widget: the form is cleared and every editable control
             // stays disabled until a widget is passed in.
@@ -219,7 +219,7 @@ namespace Velneto.RISr2.r2Dashboard.Controls
             txtWidgetName.Clear();
             txtWidgetType.Clear();
             chkLocked.Checked = false;
-            pbxEmblem.Image = Resources.NoPhotoIcon;
+            pbxEmblem.Image = Properties.Resources.NoPhotoIcon;
         }
 
         /// <summary>
