@@ -128,7 +128,7 @@ namespace Velneto.RISr2.r2Dashboard.BaseWidgets
                         MarkerType = MarkerType.Automatic,
                         AreaFillOpacity = .5,
                         Thickness = 1.0,
-                        ValueMemberPath = nameof(ChartData.Value),
+                        ValueMemberPath = nameof(CompoundDataPoint.Value),
                         IsHighlightingEnabled = true,
                         Title = lbl,
                         XAxis = Axes.OfType<CategoryXAxis>().First(),

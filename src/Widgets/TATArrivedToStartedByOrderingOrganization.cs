@@ -28,7 +28,7 @@ namespace Velneto.RISr2.r2Dashboard.Widgets
                                                          Filters.ModalityTypeFilter.Identifier,
                                                          Filters.OrganizationStructureFilter.Identifier };
 
-            this.FilterData.AddRange(base.DashboardHelper.CreateWidgetDataList(filterList));
+            this.FilterData.AddRange(DashboardHelper.CreateWidgetDataList(filterList));
         }
 
         protected override void CreateWidgetSQL()

@@ -102,11 +102,11 @@ namespace Velneto.RISr2.r2Dashboard.Widgets.Productivity.NumberOfStudiesPerforme
                                                                                   from dual
                                                                                 connect by level <= ceil(  (:{3}-:{4})      /-7)       )) h)
                                                                    ) m"
-                , DateFilter.FromDateFilter
-                , DateFilter.ToDateFilter
-                , DateFilter.FromDateFilter
-                , DateFilter.FromDateFilter
-                , DateFilter.ToDateFilter
+                , FromDateFilter.Identifier
+                , ToDateFilter.Identifier
+                , FromDateFilter.Identifier
+                , FromDateFilter.Identifier
+                , ToDateFilter.Identifier
                 );
 
 
@@ -172,8 +172,8 @@ namespace Velneto.RISr2.r2Dashboard.Widgets.Productivity.NumberOfStudiesPerforme
                                                                                         from configuration t
                                                                                         where code in ('DiscontinuedStatusKey'))
                                                                                 ) m"
-                , DateFilter.FromDateFilter
-                , DateFilter.ToDateFilter
+                , FromDateFilter.Identifier
+                , ToDateFilter.Identifier
                 );
 
 
@@ -333,11 +333,11 @@ namespace Velneto.RISr2.r2Dashboard.Widgets.Productivity.NumberOfStudiesPerforme
                                                                                       from dual
                                                                                     connect by level <=  ((to_number(to_char( to_date(:{3},'DD/MM/YYYY' ),'YYYY'))-1 - to_number(to_char( to_date(:{4},'DD/MM/YYYY' ),'YYYY')))*-1)       )) h)
                                                                        ) m"
-                                                                         , DateFilter.FromDateFilter
-                                                                            , DateFilter.ToDateFilter
-                                                                            , DateFilter.FromDateFilter
-                                                                            , DateFilter.FromDateFilter
-                                                                            , DateFilter.ToDateFilter
+                                                                         , FromDateFilter.Identifier
+                                                                            , ToDateFilter.Identifier
+                                                                            , FromDateFilter.Identifier
+                                                                            , FromDateFilter.Identifier
+                                                                            , ToDateFilter.Identifier
                 );
 
 
@@ -401,8 +401,8 @@ namespace Velneto.RISr2.r2Dashboard.Widgets.Productivity.NumberOfStudiesPerforme
                                                                                         from configuration t
                                                                                         where code in ('DiscontinuedStatusKey'))
                                                                                 ) m"
-                , DateFilter.FromDateFilter
-                , DateFilter.ToDateFilter
+                , FromDateFilter.Identifier
+                , ToDateFilter.Identifier
                 );
 
 

@@ -129,8 +129,8 @@ namespace Velneto.RISr2.r2Dashboard.Widgets.Productivity.PercentOfStudiesPerform
                                                             and pps.pps_key = pi.pps_key
                                                             and pi.procedure_code_key = pc.procedure_code_key
                                                             and s.scheduled_date between 
-                                                            :{BaseFilter.FromDateFilterIdentifier} AND
-                                                            :{BaseFilter.ToDateFilterIdentifier}
+                                                            :{FromDateFilter.Identifier} AND
+                                                            :{ToDateFilter.Identifier}
                                                             and s.status_key not in
                                                                 (select value
                                                                     from configuration t
@@ -189,8 +189,8 @@ namespace Velneto.RISr2.r2Dashboard.Widgets.Productivity.PercentOfStudiesPerform
                                                                                    and pps.pps_key = pi.pps_key
                                                                                    and pi.procedure_code_key = pc.procedure_code_key
                                                                                    and s.scheduled_date between 
-                                                                                    :{BaseFilter.FromDateFilterIdentifier} AND
-                                                                                    :{BaseFilter.ToDateFilterIdentifier}
+                                                                                    :{FromDateFilter.Identifier} AND
+                                                                                    :{ToDateFilter.Identifier}
                                                                                    and s.status_key not in
                                                                                        (select value
                                                                                           from configuration t

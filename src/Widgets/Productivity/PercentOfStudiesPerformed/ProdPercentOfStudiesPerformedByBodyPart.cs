@@ -124,8 +124,8 @@ namespace Velneto.RISr2.r2Dashboard.Widgets.Productivity.PercentOfStudiesPerform
                                                            and pps.pps_key = s.pps_key
                                                            and pps.modality_key = mo.modality_key
                                                            and s.scheduled_date between 
-                                                            :{BaseFilter.FromDateFilterIdentifier} AND
-                                                            :{BaseFilter.ToDateFilterIdentifier}
+                                                            :{FromDateFilter.Identifier} AND
+                                                            :{ToDateFilter.Identifier}
                                                            and s.status_key not in
                                                                (select value
                                                                   from configuration t
@@ -175,8 +175,8 @@ namespace Velneto.RISr2.r2Dashboard.Widgets.Productivity.PercentOfStudiesPerform
                                                                             and pps.pps_key = s.pps_key
                                                                             and pps.modality_key = mo.modality_key
                                                                             and s.scheduled_date between 
-                                                                                :{BaseFilter.FromDateFilterIdentifier} AND
-                                                                                :{BaseFilter.ToDateFilterIdentifier}
+                                                                                :{FromDateFilter.Identifier} AND
+                                                                                :{ToDateFilter.Identifier}
                                                                             and s.status_key not in
                                                                                 (select value
                                                                                     from configuration t

@@ -36,7 +36,7 @@ namespace Velneto.RISr2.r2Dashboard.Widgets.Productivity.PercentOfStudiesPerform
         protected override void CreateFilters()
         {
             List<string> filterIdentifierList = new List<string>() {
-                                                                FilterNames.DateFilter,
+                                                                DateFilter.Identifier,
                                                                 PatientClassFilter.Identifier,
                                                                 OrderPriorityFilter.Identifier,
                                                                 BodyPartFilter.Identifier,
@@ -95,7 +95,7 @@ namespace Velneto.RISr2.r2Dashboard.Widgets.Productivity.PercentOfStudiesPerform
                                                                (select value
                                                                   from configuration t
                                                                  where code in ('DiscontinuedStatusKey'))
-                                                        ) m", FilterNames.FromDateFilter, FilterNames.ToDateFilter);
+                                                        ) m", FromDateFilter.Identifier, ToDateFilter.Identifier);
             // Each key is a filter identifier and each value is SQL that binds a list of the same
             // name. The placeholders in square brackets and the filter conditions are filled in by
             // the base class, not here.
@@ -151,7 +151,7 @@ namespace Velneto.RISr2.r2Dashboard.Widgets.Productivity.PercentOfStudiesPerform
                                                                                 (select value
                                                                                     from configuration t
                                                                                     where code in ('DiscontinuedStatusKey'))
-                                                                        ) m", FilterNames.FromDateFilter, FilterNames.ToDateFilter);
+                                                                        ) m", FromDateFilter.Identifier, ToDateFilter.Identifier);
             // These must hold the same conditions as WhereConditions so that the drill-down
             // matches what the slice counted.
             mWidgetCompoundSQL.DrillDownWhereConditions = new Dictionary<string, string>();

@@ -32,7 +32,7 @@ namespace Velneto.RISr2.r2Dashboard.Widgets.Productivity.PercentOfStudiesPerform
         protected override void CreateFilters()
         {
             List<string> filterIdentifierList = new List<string>() {
-                                                                FilterNames.DateFilter,
+                                                                DateFilter.Identifier,
                                                                 PatientClassFilter.Identifier,
                                                                 OrderPriorityFilter.Identifier,
                                                                 BodyPartFilter.Identifier,
@@ -85,7 +85,7 @@ namespace Velneto.RISr2.r2Dashboard.Widgets.Productivity.PercentOfStudiesPerform
                                                                (select value
                                                                   from configuration t
                                                                  where code in ('DiscontinuedStatusKey'))
-                                                        ) m", FilterNames.FromDateFilter, FilterNames.ToDateFilter);
+                                                        ) m", FromDateFilter.Identifier, ToDateFilter.Identifier);
 
 
             // The placeholders in square brackets are filled in by the base class. Keys are filter
@@ -138,7 +138,7 @@ namespace Velneto.RISr2.r2Dashboard.Widgets.Productivity.PercentOfStudiesPerform
                                                                                 (select value
                                                                                     from configuration t
                                                                                     where code in ('DiscontinuedStatusKey'))
-                                                                        ) m", FilterNames.FromDateFilter, FilterNames.ToDateFilter);
+                                                                        ) m", FromDateFilter.Identifier, ToDateFilter.Identifier);
             // These must mirror WhereConditions so that the drill-down returns exactly the rows
             // the slice counted.
             mWidgetCompoundSQL.DrillDownWhereConditions = new Dictionary<string, string>();

@@ -32,7 +32,7 @@ namespace Velneto.RISr2.r2Dashboard.Widgets.Productivity.PercentOfStudiesPerform
         protected override void CreateFilters()
         {
             List<string> filterIdentifierList = new List<string>() {
-                                                                FilterNames.DateFilter,
+                                                                DateFilter.Identifier,
                                                                 PatientClassFilter.Identifier,
                                                                 OrderPriorityFilter.Identifier,
                                                                 BodyPartFilter.Identifier,
@@ -92,7 +92,7 @@ namespace Velneto.RISr2.r2Dashboard.Widgets.Productivity.PercentOfStudiesPerform
                                                                (select value
                                                                   from configuration t
                                                                  where code in ('DiscontinuedStatusKey'))
-                                                        ) m", FilterNames.FromDateFilter, FilterNames.ToDateFilter);
+                                                        ) m", FromDateFilter.Identifier, ToDateFilter.Identifier);
 
             // Keys are filter identifiers, and each value binds a list parameter of the same name.
             // Unlike body part and priority, a null patient class is not mapped to 0, so those
@@ -143,7 +143,7 @@ namespace Velneto.RISr2.r2Dashboard.Widgets.Productivity.PercentOfStudiesPerform
                                                                                 (select value
                                                                                     from configuration t
                                                                                     where code in ('DiscontinuedStatusKey'))
-                                                                        ) m", FilterNames.FromDateFilter, FilterNames.ToDateFilter);
+                                                                        ) m", FromDateFilter.Identifier, ToDateFilter.Identifier);
             // These must mirror WhereConditions so that the drill-down matches the slice.
             mWidgetCompoundSQL.DrillDownWhereConditions = new Dictionary<string, string>();
             mWidgetCompoundSQL.DrillDownWhereConditions.Add(OrganizationStructureFilter.Identifier, string.Format("M.ORG_STRUCTURE_KEY IN (:{0})", OrganizationStructureFilter.Identifier));
