@@ -10,5 +10,6 @@ namespace Velneto.RISr2.r2Common.Controls
             Key = key;
         }
 
-        public decimal Key { get; private set; }    }
+        public decimal Key { get; private set; }
+    }
 }
