@@ -172,7 +172,8 @@ namespace Velneto.RISr2.r2Dashboard.Controls
 
             // Only worklists with no SQL_WHERE_CLAUSE stay in the view, so a worklist with a where
             // clause can never be picked as the drill-down target.
-            System.Data.DataView dv = worklists.AsDataView();
+            // Mono's DataSetExtensions has no AsDataView, so the same rows are taken by a row filter.
+            System.Data.DataView dv = new System.Data.DataView(dsWorklistSpec.WORKLIST_SPEC, dsWorklistSpec.WORKLIST_SPEC.SQL_WHERE_CLAUSEColumn.ColumnName + " IS NULL", string.Empty, DataViewRowState.CurrentRows);
 
             cbxDrillDownWorklist.DataSource = dv;
             

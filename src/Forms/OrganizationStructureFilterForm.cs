@@ -61,6 +61,9 @@ namespace Velneto.RISr2.r2Dashboard.Forms
 
         public void btnUncheckAll_Click(object sender, EventArgs e)
         {
+            // Unchecking the root clears its descendants; Mono raises AfterCheck only when the
+            // root's state changes, so it is checked first.
+            CheckAllTreeNodes();
             orgTree.UnCheckAllNodes();
         }
 
