@@ -6,7 +6,6 @@ using Velneto.RISr2.r2Dashboard.Settings;
 using System;
 using System.Data;
 using System.Drawing;
-using Infragistics.Shared;
 using Infragistics.Win.AppStyling;
 using Infragistics.Win.AppStyling.Runtime;
 using Color = System.Drawing.Color;

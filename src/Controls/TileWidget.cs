@@ -1,5 +1,4 @@
 using Infragistics.Win.Misc;
-using Infragistics.Win.UltraWinChart;
 using Velneto.RISr2.Configuration;
 using Velneto.RISr2.Lib;
 using Velneto.RISr2.Lib.util;

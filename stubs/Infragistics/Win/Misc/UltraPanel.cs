@@ -1,0 +1,58 @@
+// Stand-in for the Infragistics WinForms suite: own code, written from what r2Dashboard calls.
+using System.Windows.Forms;
+
+namespace Infragistics.Win.Misc
+{
+    /// <summary>
+    /// A panel whose children go into ClientArea, an inner panel that fills it.
+    /// </summary>
+    public class UltraPanel : Panel
+    {
+        private readonly AppearanceHolder mAppearance;
+        private UIElementBorderStyle mBorderStyle;
+
+        public UltraPanel()
+        {
+            SetStyle(ControlStyles.SupportsTransparentBackColor, true);
+            ClientArea = new Panel { Dock = DockStyle.Fill, Name = "ClientArea" };
+            Controls.Add(ClientArea);
+            mAppearance = new AppearanceHolder(this, ImageLayout.Stretch);
+        }
+
+        /// <summary>The inner panel that holds the panel's content.</summary>
+        public Panel ClientArea { get; private set; }
+
+        public Appearance Appearance
+        {
+            get { return mAppearance.Appearance; }
+            set { mAppearance.Appearance = value; }
+        }
+
+        public new UIElementBorderStyle BorderStyle
+        {
+            get { return mBorderStyle; }
+            set
+            {
+                mBorderStyle = value;
+                base.BorderStyle = value == UIElementBorderStyle.Solid ? System.Windows.Forms.BorderStyle.FixedSingle : System.Windows.Forms.BorderStyle.None;
+            }
+        }
+
+        /// <summary>Scrolling is done by the client area, which holds the content.</summary>
+        public override bool AutoScroll
+        {
+            get { return ClientArea != null && ClientArea.AutoScroll; }
+            set
+            {
+                if (ClientArea != null)
+                {
+                    ClientArea.AutoScroll = value;
+                }
+            }
+        }
+
+        public string StyleSetName { get; set; }
+
+        public bool UseAppStyling { get; set; }
+    }
+}
