@@ -12,8 +12,6 @@ using Infragistics.Win.AppStyling;
 using Infragistics.Win.AppStyling.Runtime;
 using Infragistics.Win.Misc;
 
-using Velneto.RISr2.Downtime.Reports;
-using Velneto.RISr2.Data;
 using Velneto.RISr2.Lib.Dashboard;
 using Velneto.RISr2.r2Common.Utils;
 using Velneto.RISr2.r2Common.ControlIntercept;

@@ -3,8 +3,6 @@ using Velneto.RISr2.Lib.Dashboard;
 using Velneto.RISr2.r2Common.ControlIntercept;
 using Velneto.RISr2.r2Dashboard.Settings;
 using Velneto.RISr2.r2Dashboard.Properties;
-using Velneto.RISr2.r2ds;
-using RisServices.Proxy;
 using System;
 using System.Collections.Generic;
 using System.Data;
