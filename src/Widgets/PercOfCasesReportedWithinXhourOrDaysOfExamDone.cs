@@ -2,10 +2,8 @@ using System.Collections.Generic;
 using System.Linq;
 using Velneto.RISr2.Lib.Dashboard;
 using Velneto.RISr2.r2Dashboard.Filters;
-using DataServices;
 using System.Windows.Forms;
 using Velneto.RISr2.Lib;
-using Velneto.r2.AppFramework;
 namespace Velneto.RISr2.r2Dashboard.Widgets
 {
     /// <summary>

@@ -1,4 +1,3 @@
-using Velneto.RISr2.r2Dashboard.datasets;
 using Velneto.RISr2.r2Dashboard.BaseWidgets;
 using Velneto.RISr2.r2Dashboard.Filters;
 using Velneto.RISr2.Lib.Dashboard;

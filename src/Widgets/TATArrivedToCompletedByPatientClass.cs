@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using Velneto.RISr2.r2Dashboard.BaseWidgets;
 using Velneto.RISr2.Lib.Dashboard;
 using Velneto.RISr2.r2Dashboard.Filters;
-using Velneto.RISr2.r2Dashboard.Helpers;
 using Velneto.RISr2.Lib;
 
 namespace Velneto.RISr2.r2Dashboard.Widgets

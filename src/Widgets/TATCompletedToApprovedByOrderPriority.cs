@@ -1,6 +1,5 @@
 using Velneto.RISr2.r2Dashboard.BaseWidgets;
 using Velneto.RISr2.r2Dashboard.Filters;
-using Velneto.RISr2.r2Dashboard.SharedLogic;
 using System.Collections.Generic;
 using System.Linq;
 

@@ -1,9 +1,7 @@
 using System.Collections.Generic;
-using Velneto.RISr2.PublicEntitiesWCF;
 using Velneto.RISr2.r2Dashboard.BaseWidgets;
 using Velneto.RISr2.r2Dashboard.Filters;
 using Velneto.RISr2.Lib.Dashboard;
-using Velneto.RISr2.Lib.Map;
 
 namespace Velneto.RISr2.r2Dashboard.Widgets
 {

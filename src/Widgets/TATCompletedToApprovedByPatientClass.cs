@@ -3,9 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using Infragistics.Documents.Excel;
 using Velneto.RISr2.Lib.Dashboard;
-using Velneto.RISr2.Components.Dashboard;
 using Velneto.RISr2.r2Dashboard.Filters;
-using Velneto.RISr2.r2Dashboard.Helpers;
 using Velneto.RISr2.r2Dashboard.BaseWidgets;
 
 namespace Velneto.RISr2.r2Dashboard.Widgets

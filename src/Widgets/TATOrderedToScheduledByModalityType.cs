@@ -1,13 +1,10 @@
 using System;
 using System.Collections.Generic;
 
-using Velneto.RISr2.Lib.Data;
 using Velneto.RISr2.Lib.Dashboard;
-using Velneto.RISr2.Lib.Reporting;
 
 using Velneto.RISr2.r2Dashboard.BaseWidgets;
 using Velneto.RISr2.r2Dashboard.Filters;
-using Velneto.RISr2.r2Dashboard.AdditionalForms;
 
 namespace Velneto.RISr2.r2Dashboard.Widgets
 {

@@ -2,7 +2,6 @@ using Velneto.RISr2.r2Dashboard.BaseWidgets;
 using Velneto.RISr2.r2Dashboard.Filters;
 using System.Collections.Generic;
 using System.Linq;
-using Velneto.RISr2.r2Dashboard.Helpers;
 
 namespace Velneto.RISr2.r2Dashboard.Widgets
 {

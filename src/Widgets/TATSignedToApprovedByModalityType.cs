@@ -7,7 +7,6 @@ using Velneto.RISr2.Lib.Dashboard;
 using Infragistics.Documents.Excel;
 using Infragistics.Win.UltraWinGrid;
 using Velneto.RISr2.r2Common;
-using Velneto.RISr2.r2DataStore;
 
 namespace Velneto.RISr2.r2Dashboard.Widgets
 {

@@ -1,7 +1,5 @@
 using System.Collections.Generic;
 using System.Linq;
-using DashboardCore;
-using DashboardUtil;
 using Velneto.RISr2.Lib.Dashboard;
 using Velneto.RISr2.r2Dashboard.Filters;
 

@@ -5,7 +5,6 @@ using Velneto.RISr2.r2Dashboard;
 using Velneto.RISr2.r2Dashboard.BaseWidgets;
 using Velneto.RISr2.r2Dashboard.Widgets;
 using Velneto.RISr2.r2Dashboard.Filters;
-using Velneto.RISr2.r2Dashboard.IGUltraControls.PivotGrid;
 
 namespace Velneto.RISr2.r2Dashboard.Widgets.Productivity.NumberOfStudiesPerformed
 {

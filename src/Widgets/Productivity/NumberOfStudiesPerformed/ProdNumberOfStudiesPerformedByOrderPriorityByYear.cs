@@ -2,10 +2,8 @@ using System;
 using System.Collections.Generic;
 using Velneto.RISr2.r2Dashboard.BaseWidgets;
 using Velneto.RISr2.Lib.Dashboard;
-using Velneto.RISr2.r2Dashboard.Utilities;
 
 using Velneto.RISr2.r2Dashboard.Filters;
-using Velneto.RISr2.r2Dashboard.WidgetConstants;
 
 
 namespace Velneto.RISr2.r2Dashboard.Widgets.Productivity.NumberOfStudiesPerformed

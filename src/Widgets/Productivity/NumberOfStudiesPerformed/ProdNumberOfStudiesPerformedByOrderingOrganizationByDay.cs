@@ -1,8 +1,6 @@
 using Velneto.RISr2.r2Dashboard.BaseWidgets;
 using Velneto.RISr2.r2Dashboard.Filters;
 using Velneto.RISr2.Lib.Dashboard;
-using Velneto.RISr2.Lib.Dashboard.Lib;
-using Velneto.RISr2.Lib.Utils;
 using log4net;
 using System.Collections.Generic;
 

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using Velneto.RISr2.Common;
 using log4net;
 
 using Velneto.RISr2.r2Dashboard;

@@ -2,9 +2,7 @@ using System;
 using System.Collections.Generic;
 
 using Velneto.RISr2.Lib.Dashboard;
-using Velneto.RISr2.Lib.Diagnostics;
 using Velneto.RISr2.r2Dashboard.BaseWidgets;
-using Velneto.RISr2.r2Dashboard.BaseWidgets.Smart;
 using Velneto.RISr2.r2Dashboard.Filters;
 using Velneto.RISr2.r2Dashboard.Properties;
 

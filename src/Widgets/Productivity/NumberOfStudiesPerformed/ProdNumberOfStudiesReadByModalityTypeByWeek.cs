@@ -7,7 +7,6 @@ using Infragistics.Documents.Excel;
 using Velneto.RISr2.r2Dashboard.Filters;
 using Velneto.RISr2.r2Dashboard.BaseWidgets;
 using Velneto.RISr2.Lib.Dashboard;
-using Velneto.RISr2.Lib.DataWindow;
 
 namespace Velneto.RISr2.r2Dashboard.Widgets.Productivity.NumberOfStudiesPerformed
 {

@@ -3,8 +3,6 @@ using System.Collections.Generic;
 using Velneto.RISr2.Lib;
 using Velneto.RISr2.Lib.Dashboard;
 using Velneto.RISr2.r2Common;
-using Velneto.RISr2.r2lib;
-using Velneto.RISr2.r2ds;
 using Velneto.RISr2.r2Dashboard.BaseWidgets;
 using log4net.Config;
 using log4net;

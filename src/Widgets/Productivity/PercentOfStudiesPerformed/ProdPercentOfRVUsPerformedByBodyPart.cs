@@ -2,8 +2,6 @@ using System.Collections.Generic;
 using Velneto.RISr2.r2Dashboard.BaseWidgets;
 using Velneto.RISr2.r2Dashboard.Filters;
 using Velneto.RISr2.r2Dashboard.Interfaces;
-using Velneto.RISr2.r2Dashboard.Widgets.Customer_Service.Customer_Service_Calls.ByModality;
-using LibExceptionHandler;
 
 namespace Velneto.RISr2.r2Dashboard.Widgets.Productivity.PercentOfStudiesPerformed
 {

@@ -1,10 +1,6 @@
 using System.Collections.Generic;
 using Velneto.RISr2.Lib;
 using Velneto.RISr2.Lib.Dashboard;
-using Velneto.RISr2.Lib.Data;
-using Velneto.RISr2.Lib.DataSources;
-using Velneto.RISr2.Lib.Metadata;
-using Velneto.RISr2.Lib.Security.Impl;
 using Velneto.RISr2.r2Dashboard.BaseWidgets;
 using Velneto.RISr2.r2Dashboard.Filters;
 
