@@ -19,6 +19,16 @@ namespace Infragistics.Win.Misc
             mAppearance = new AppearanceHolder(this, ImageLayout.Stretch);
         }
 
+        /// <summary>
+        /// The client area takes the panel's new size at once, also while layout is suspended, so
+        /// that designer code placing children after setting the panel's size places them in it.
+        /// </summary>
+        protected override void OnClientSizeChanged(System.EventArgs e)
+        {
+            base.OnClientSizeChanged(e);
+            ClientArea.Size = ClientSize;
+        }
+
         /// <summary>The inner panel that holds the panel's content.</summary>
         public Panel ClientArea { get; private set; }
 
