@@ -73,6 +73,8 @@ namespace Velneto.RISr2.r2Dashboard.Forms
             // 
             // AdditionalFiltersForm
             // 
+            this.AutoScaleDimensions = new System.Drawing.SizeF(6F, 13F);
+            this.AutoScaleMode = AutoScaleMode.Font;
             this.AcceptButton = this.btnOK;
             this.CancelButton = this.btnCancel;
             this.ClientSize = new System.Drawing.Size(300, 320);

@@ -88,9 +88,11 @@ namespace Velneto.RISr2.r2Dashboard.Forms
             // 
             // EditWidgetTileForm
             // 
+            this.AutoScaleDimensions = new System.Drawing.SizeF(6F, 13F);
+            this.AutoScaleMode = AutoScaleMode.Font;
             this.AcceptButton = this.btnOK;
             this.CancelButton = this.btnCancel;
-            this.ClientSize = new System.Drawing.Size(420, 680);
+            this.ClientSize = new System.Drawing.Size(389, 634);
             this.Controls.Add(this.widgetSettingsControl);
             this.Controls.Add(this.pnlButtons);
             this.FormBorderStyle = FormBorderStyle.FixedDialog;

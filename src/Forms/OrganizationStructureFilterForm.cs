@@ -108,6 +108,8 @@ namespace Velneto.RISr2.r2Dashboard.Forms
             // 
             // OrganizationStructureFilterForm
             // 
+            this.AutoScaleDimensions = new System.Drawing.SizeF(6F, 13F);
+            this.AutoScaleMode = AutoScaleMode.Font;
             this.AcceptButton = this.btnOK;
             this.CancelButton = this.btnCancel;
             this.ClientSize = new System.Drawing.Size(360, 420);

@@ -40,6 +40,8 @@ namespace Velneto.RISr2.r2Common.Controls
             this.pnlButtons.Dock = DockStyle.Bottom;
             this.pnlButtons.FlowDirection = FlowDirection.RightToLeft;
             this.pnlButtons.Height = 35;
+            this.AutoScaleDimensions = new System.Drawing.SizeF(6F, 13F);
+            this.AutoScaleMode = AutoScaleMode.Font;
             this.AcceptButton = this.btnOK;
             this.CancelButton = this.btnCancel;
             this.ClientSize = new System.Drawing.Size(320, 380);

@@ -99,6 +99,8 @@ namespace Velneto.RISr2.r2Common.Forms
             this.btnCancel.Location = new System.Drawing.Point(235, 120);
             this.btnCancel.Name = "btnCancel";
             this.btnCancel.Text = "Cancel";
+            this.AutoScaleDimensions = new System.Drawing.SizeF(6F, 13F);
+            this.AutoScaleMode = AutoScaleMode.Font;
             this.AcceptButton = this.btnOK;
             this.CancelButton = this.btnCancel;
             this.ClientSize = new System.Drawing.Size(320, 155);
