@@ -56,6 +56,44 @@ namespace r2Dashboard.Tests
         }
 
         [Fact]
+        public void ComboFiltersOfferTheLookupRowsAndKeepTheSelection()
+        {
+            Dictionary<string, string> offered = new Dictionary<string, string>
+            {
+                { "BodyPartFilter", "(Blanks), Abdomen, Chest, Extremity, Head, Pelvis, Spine" },
+                { "OrderPriorityFilter", "(Blanks), Pre-operative, Routine, STAT, Urgent" },
+                { "StatusFilter", "Arrived, Discontinued, Exam Done, In Progress, Ordered, Scheduled" },
+                { "ModalityTypeFilter", "CR, CT, MG, MR, US" },
+                { "PatientClassFilter", "Day Case, Emergency, Inpatient, Outpatient" }
+            };
+            foreach (KeyValuePair<string, string> entry in offered)
+            {
+                WidgetFilterData all = WidgetFilterFactory.getWidgetFilter(entry.Key).GetFilterData();
+                Assert.Equal(entry.Value, string.Join(", ", all.Values.Select(k => all.DisplayTexts[k])));
+                Assert.False(all.IncludeFilter);
+            }
+
+            BodyPartFilter filter = new BodyPartFilter();
+            // Unchecks what a click in the drop-down unchecks: all rows but (Blanks) and Chest.
+            foreach (var row in filter.Rows.Where(r => !new[] { "0", "2" }.Contains((string)r.Cells["BODY_PART_KEY"].Value)))
+            {
+                row.Cells["Selected"].Value = false;
+            }
+            WidgetFilterData data = filter.GetFilterData();
+            Assert.Equal("BodyPartFilter", data.Identifier);
+            Assert.Equal(new List<object> { "0", "2" }, data.Values);
+            Assert.True(data.IncludeFilter);
+            Assert.Equal("Chest", data.DisplayTexts["2"]);
+
+            BodyPartFilter restored = new BodyPartFilter();
+            restored.SetFilterData(data);
+            Assert.Equal("(Blanks), Chest", restored.Text);
+            Assert.True(restored.IsValid);
+            restored.SetFilterData(Data("BodyPartFilter"));
+            Assert.False(restored.IsValid);
+        }
+
+        [Fact]
         public void OrganizationStructureFilterStartsWithAllUnitsAndKeepsASubset()
         {
             OrganizationStructureFilter filter = (OrganizationStructureFilter)WidgetFilterFactory.getWidgetFilter("OrganizationStructureFilter");
