@@ -166,10 +166,6 @@ namespace Velneto.RISr2.r2Dashboard.Controls
             cbxDrillDownWorklist.DisplayMember = dsWorklistSpec.WORKLIST_SPEC.WORKLIST_NAMEColumn.ColumnName;
 
             // remove query that performs joins
-            var worklists = from row in dsWorklistSpec.WORKLIST_SPEC.AsEnumerable()
-                            where row[dsWorklistSpec.WORKLIST_SPEC.SQL_WHERE_CLAUSEColumn.ColumnName] == System.DBNull.Value
-                            select row;
-
             // Only worklists with no SQL_WHERE_CLAUSE stay in the view, so a worklist with a where
             // clause can never be picked as the drill-down target.
             // Mono's DataSetExtensions has no AsDataView, so the same rows are taken by a row filter.
