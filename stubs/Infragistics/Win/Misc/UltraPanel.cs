@@ -1,4 +1,6 @@
 // Stand-in for the Infragistics WinForms suite: own code, written from what r2Dashboard calls.
+using System;
+using System.Drawing;
 using System.Windows.Forms;
 
 namespace Infragistics.Win.Misc
@@ -27,6 +29,29 @@ namespace Infragistics.Win.Misc
         {
             base.OnClientSizeChanged(e);
             ClientArea.Size = ClientSize;
+        }
+
+        /// <summary>
+        /// An auto-sized panel prefers what its client area's content needs: each child's own
+        /// preferred size within the room the proposed size (or MaximumSize) leaves, so a docked
+        /// label wraps its text to that width.
+        /// </summary>
+        public override Size GetPreferredSize(Size proposedSize)
+        {
+            if (!AutoSize)
+            {
+                return base.GetPreferredSize(proposedSize);
+            }
+            Size frame = Size - ClientSize + Padding.Size;
+            int width = proposedSize.Width > 0 ? proposedSize.Width : MaximumSize.Width > 0 ? MaximumSize.Width : int.MaxValue;
+            Size room = new Size(Math.Max(width - frame.Width, 1), 0);
+            Size content = Size.Empty;
+            foreach (Control child in ClientArea.Controls)
+            {
+                Size wanted = child.GetPreferredSize(room);
+                content = new Size(Math.Max(content.Width, wanted.Width), Math.Max(content.Height, wanted.Height));
+            }
+            return content + frame;
         }
 
         /// <summary>The inner panel that holds the panel's content.</summary>

@@ -37,7 +37,8 @@ namespace Infragistics.Win.Misc
             {
                 DisposeDropDown();
                 mHost = new ToolStripControlHost(Content) { AutoSize = false, Margin = Padding.Empty, Padding = Padding.Empty };
-                mDropDown = new ToolStripDropDown { AutoClose = false, Padding = Padding.Empty };
+                // The drop-down takes the content's font, so the content shows in the font it is measured in.
+                mDropDown = new ToolStripDropDown { AutoClose = false, Padding = Padding.Empty, Font = Content.Font };
                 mDropDown.Items.Add(mHost);
             }
             Size size = Content.GetPreferredSize(Content.MaximumSize);
