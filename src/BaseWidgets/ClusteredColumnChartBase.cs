@@ -75,7 +75,8 @@ namespace Velneto.RISr2.r2Dashboard.BaseWidgets
 
                 ReplaceNullValuesWithString(ourTableResult, ourTableResult.Columns[1].ColumnName);
 
-                ourTableResult.Columns.Add("DATE_SORTER", typeof(DateTime));
+                if (!ourTableResult.Columns.Contains("DATE_SORTER"))
+                    ourTableResult.Columns.Add("DATE_SORTER", typeof(DateTime));
 
                 foreach (DataRow row in ourTableResult.Rows)
                 {
@@ -94,7 +95,7 @@ namespace Velneto.RISr2.r2Dashboard.BaseWidgets
                 // every series covers the same dates.
                 CategoryXAxis xAxis = new CategoryXAxis()
                 {
-                    DataSource = compoundDataDict.Data[compoundDataDict.Data.Keys.FirstOrDefault()],
+                    DataSource = compoundDataDict.Data.Values.FirstOrDefault(),
                     Label = "Date",
                     LabelLocation = AxisLabelsLocation.OutsideBottom
                 };
