@@ -72,9 +72,10 @@ namespace Velneto.RISr2.r2Dashboard.BaseWidgets
             // Null categories are replaced first so the category column can be compared and sorted
             // without DBNull.
             ReplaceNullValuesWithString(ourTableResult, ourTableResult.Columns[1].ColumnName);
-            // Adding this column to the passed-in table means a second call with the same table
-            // fails because the column already exists.
-            ourTableResult.Columns.Add("DATE_SORTER", typeof(DateTime));
+            // The column is added to the passed-in table only once; a later call with the same
+            // table reuses it and refills it below.
+            if (!ourTableResult.Columns.Contains("DATE_SORTER"))
+                ourTableResult.Columns.Add("DATE_SORTER", typeof(DateTime));
             foreach (DataRow row in ourTableResult.Rows)
             {
                 row["DATE_SORTER"] = GenerateDateFromString(row[0].ToString());
@@ -98,10 +99,10 @@ namespace Velneto.RISr2.r2Dashboard.BaseWidgets
             }
             
             // The x axis takes its categories from the first key's points only, so every series is
-            // assumed to share that date sequence; an empty result makes the lookup fail.
+            // assumed to share that date sequence; an empty result gives the axis an empty list.
             CategoryXAxis categoryAxis = new CategoryXAxis()
             {
-                DataSource = chartData.Data[chartData.Data.Keys.FirstOrDefault()],
+                DataSource = chartData.Data.Count > 0 ? chartData.Data[chartData.Data.Keys.First()] : new List<CompoundDataPoint>(),
                 Label = "Date",
                 LabelFontSize = 12,
                 LabelExtent = 30,
