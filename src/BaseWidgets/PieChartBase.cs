@@ -313,9 +313,9 @@ namespace Velneto.RISr2.r2Dashboard.BaseWidgets
                     foreach (object listItem in tmpList)
                     {
                         DataRowView drv = (DataRowView)listItem;
-                        // The cast assumes the value column holds doubles; any other numeric type
-                        // in that column fails the unbox.
-                        otherTotalValue += ((double)(drv.Row.ItemArray[1]));
+                        // The value is converted to double, so any numeric type in that column
+                        // can be summed.
+                        otherTotalValue += Convert.ToDouble(drv.Row.ItemArray[1]);
                     }
                     label2.Text = string.Format("{0}: {1}", "Value", otherTotalValue.ToString());
                     label1.Text = "Other";
