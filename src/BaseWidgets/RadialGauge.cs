@@ -112,7 +112,7 @@ namespace Velneto.RISr2.r2Dashboard.BaseWidgets
                     if (result.Rows[0][0] == DBNull.Value)
                         Value = 0;
                     else
-                        Value = (double)result.Rows[0][0];
+                        Value = Convert.ToDouble(result.Rows[0][0]);
                     // Thresholds are reapplied on every data load so user changes to the sliders
                     // take effect on refresh.
                     this.ApplyAppearanceProperties();
