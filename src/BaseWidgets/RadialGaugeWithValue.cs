@@ -110,9 +110,8 @@ namespace Velneto.RISr2.r2Dashboard.BaseWidgets
                     }
                     else
                     {
-                        // The cell must hold a boxed double, because unboxing any other numeric
-                        // type throws.
-                        RealValue = (object)(double)dt.Rows[0][0];
+                        // The cell is converted to double, so any numeric type is read.
+                        RealValue = (object)Convert.ToDouble(dt.Rows[0][0]);
                         ultraRadialGauge1.Value = Convert.ToDouble(DisplayValue);
                         SetValueLabel(Convert.ToDouble(RealValue));
                     }
@@ -220,7 +219,7 @@ namespace Velneto.RISr2.r2Dashboard.BaseWidgets
         }
         public object MinValue
         {
-            get => 0;
+            get => ultraRadialGauge1.MinimumValue;
 
             set
             {
@@ -321,7 +320,8 @@ namespace Velneto.RISr2.r2Dashboard.BaseWidgets
             // The label scales with the gauge's height using integer division. A height of 284
             // gives font size 35 and a top of 213, with the label centred horizontally.
             float fontSize = ultraRadialGauge1.Size.Height / 8;
-            lblValue.Font = new Font(lblValue.Font.FontFamily, fontSize, lblValue.Font.Style);
+            if (fontSize > 0)
+                lblValue.Font = new Font(lblValue.Font.FontFamily, fontSize, lblValue.Font.Style);
             int y = ultraRadialGauge1.Size.Height - (ultraRadialGauge1.Size.Height / 4);
             int x = ultraRadialGauge1.Size.Width / 2;
             x -= (lblValue.Size.Width / 2);

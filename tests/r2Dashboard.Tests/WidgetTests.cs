@@ -154,6 +154,13 @@ namespace r2Dashboard.Tests
             Assert.Equal(Color.FromArgb(243, 117, 118), colourOf(120.0));
             Assert.Equal("120.0", label.Text);
             Assert.Equal(100.0, gauge.Value);
+
+            // A count or an Oracle NUMBER column comes back as an integer or a decimal.
+            widget.DataSource = Table(new[] { "percent_addendums" }, new[] { typeof(decimal) }, new object[] { 20m });
+            Assert.Equal("20.0", label.Text);
+
+            // A collapsed tile leaves the gauge only a few pixels high.
+            widget.Height = 5;
         }
     }
 }
