@@ -173,9 +173,10 @@ namespace Velneto.RISr2.r2Dashboard.Filters
                 rbRelative.Checked = true;
                 rbFixed.Checked = false;
 
-                mFilterConditions.Clear();
                 // Throws InvalidCastException unless the single value is a List<FilterCondition>.
-                mFilterConditions.AddRange((List<FilterCondition>)filterData.Values[0]);
+                var conditions = new List<FilterCondition>((List<FilterCondition>)filterData.Values[0]);
+                mFilterConditions.Clear();
+                mFilterConditions.AddRange(conditions);
                 FireOnDataChange(this, EventArgs.Empty);
             }
             else if (filterData != null && filterData.Values != null && filterData.Values.Count == 2)
