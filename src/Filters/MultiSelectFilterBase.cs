@@ -81,6 +81,10 @@ namespace Velneto.RISr2.r2Dashboard.Filters
 				mCurrentSelectedValues.Clear();
 				mCurrentSelectedValues.AddRange(GetListOfKeysFromRows(mMultiSelectCtr.SelectedRows));
 			}
+			else
+			{
+				SelectRowsByKey(mCurrentSelectedValues);
+			}
 		}
 		#endregion
 		#region Private Helpers
@@ -99,8 +103,8 @@ namespace Velneto.RISr2.r2Dashboard.Filters
 			List<string> rows = new List<string>();
 			foreach (DataRow r in aLstRows)
 			{
-				// Takes each key from the row's first column.
-				rows.Add(r[0].ToString());
+				// Takes each key from the row's value member column.
+				rows.Add(r[mValueMember].ToString());
 			}
 			return rows;
 		}
