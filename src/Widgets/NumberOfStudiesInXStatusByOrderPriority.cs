@@ -41,7 +41,7 @@ namespace Velneto.RISr2.r2Dashboard.Widgets
         {
             // Orders with no priority, or whose key has no order_priority row, are labelled 'Not
             // Prioritized'. The union covers scheduled entries, dated by trunc(scheduled_date),
-            // and unscheduled ones, dated by request_datetime. site_worklist_key keeps distinct
+            // and unscheduled ones, dated by trunc(request_datetime). site_worklist_key keeps distinct
             // entries from being merged by the union, and count(0) counts rows per priority.
             mWidgetCompoundSQL.SelectAndFromCaluse = string.Format(@"select nvl((select description from order_priority op where op.priority_key = m.priority_key),'Not Prioritized') description, count(0) status_count
                                                                   from (select [##ColumnPlaceHolder##] s.site_worklist_key, s.org_structure_key, o.ordering_organization_key, v.patient_class_key, mo.modality_type_key, o.priority_key, s.status_key, s.status, o.order_key
@@ -65,7 +65,7 @@ namespace Velneto.RISr2.r2Dashboard.Widgets
                                                                      where [##RelationPlaceHolder##] o.order_key = s.order_key
                                                                        and v.visit_key = s.visit_key
                                                                        and s.scheduled_date is null
-                                                                       and o.request_datetime between 
+                                                                       and trunc(o.request_datetime) between 
                                                                             :{2} AND
                                                                             :{3}
                                                                        ) m", "FromDateFilter", "ToDateFilter", "FromDateFilter", "ToDateFilter");
@@ -112,7 +112,7 @@ namespace Velneto.RISr2.r2Dashboard.Widgets
                                                                              where [##RelationPlaceHolder##] o.order_key = s.order_key
                                                                                and v.visit_key = s.visit_key
                                                                                and s.scheduled_date is null
-                                                                               and o.request_datetime between 
+                                                                               and trunc(o.request_datetime) between 
                                                                                     :{2} AND
                                                                                     :{3}
                                                                             ) m", "FromDateFilter", "ToDateFilter", "FromDateFilter", "ToDateFilter");
