@@ -82,7 +82,7 @@ namespace Velneto.RISr2.r2Dashboard.Widgets
                                                                                and pps.modality_key = mo.modality_key
                                                                                and o.order_key = s.order_key
                                                                                and v.visit_key = s.visit_key
-                                                                               and s.scheduled_date between 
+                                                                               and trunc(s.scheduled_date) between 
                                                                                     :{1} AND
                                                                                     :{2}
                                                                             )
@@ -103,8 +103,8 @@ namespace Velneto.RISr2.r2Dashboard.Widgets
 
             // The drill-down lists only the on-time rows (time_minutes <= X), which means it shows
             // the numerator of the gauge and not the full set. It compares trunc(scheduled_date),
-            // while the gauge compares the full scheduled_date. The result can therefore differ on
-            // the end day when the To bound carries no time part.
+            // as the gauge does, so both include the whole end day when the To bound carries no
+            // time part.
             mWidgetCompoundSQL.DrillDownSelectAndFromClause =
                         string.Format(@"select site_worklist_key
                                                                         FROM ( SELECT * 
