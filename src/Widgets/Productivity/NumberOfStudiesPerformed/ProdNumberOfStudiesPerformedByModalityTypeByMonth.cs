@@ -84,7 +84,7 @@ namespace Velneto.RISr2.r2Dashboard.Widgets.Productivity.NumberOfStudiesPerforme
                                                                 ((select to_char(add_months(:{"FromDateFilter"}, (rownum-1)),'MON-YYYY') group_month
                                                                             from (select * 
                                                                                     from dual
-                                                                                connect by level <= ceil(months_between(:{"FromDateFilter"},:{"ToDateFilter"})/-1)       )) h)
+                                                                                connect by level <= months_between(trunc(:{"ToDateFilter"},'MM'),trunc(:{"FromDateFilter"},'MM')) + 1       )) h)
                                                                     ) m";
 
             // Keys must match the filter identifiers added in CreateFilters. Each condition refers
