@@ -61,8 +61,9 @@ namespace Velneto.RISr2.r2Dashboard.Widgets.Productivity.NumberOfStudiesPerforme
             // the range yields a row per priority, with count 0 when nothing was performed. Bind
             // order for the format slots is {0} From, {1} To, {2} From, {3} From, {4} To. The
             // month list needs From in months_between's first slot so that the division by -1
-            // makes the count positive. For example, with From 01-JAN and To 31-MAR,
-            // months_between gives about -2.97; divided by -1 that is 2.97, and ceil gives 3, so
+            // makes the count positive. Both dates are truncated to their month start and 1 is
+            // added. For example, with From 01-JAN and To 31-MAR, months_between of the month
+            // starts gives -2; divided by -1 that is 2, and adding 1 gives 3, so
             // the labels are JAN, FEB and MAR. The [##...##] tokens have no braces, so
             // string.Format leaves them in the text unchanged. The technologist subquery takes the
             // first matching row via rownum = 1, so it never returns more than one value per pps.
@@ -110,7 +111,7 @@ namespace Velneto.RISr2.r2Dashboard.Widgets.Productivity.NumberOfStudiesPerforme
                                                                 ((select to_char(add_months(:{2}, (rownum-1)),'MON-YYYY') group_month
                                                                             from (select * 
                                                                                     from dual
-                                                                                connect by level <= ceil(months_between(:{3},:{4})/-1)       )) h)
+                                                                                connect by level <= ceil(months_between(trunc(:{3},'MM'),trunc(:{4},'MM'))/-1) + 1       )) h)
                                                                     ) m", "FromDateFilter", "ToDateFilter", "FromDateFilter", "FromDateFilter", "ToDateFilter");
 
             // A new dictionary is created on each call, so calling CreateWidgetSQL again replaces
@@ -246,8 +247,9 @@ namespace Velneto.RISr2.r2Dashboard.Widgets.Productivity.NumberOfStudiesPerforme
             // The studies are cross joined with week labels, and rows are counted where
             // week_scheduled equals group_week. Both sides use trunc(...,'D') with 'DD-MON-YYYY',
             // so the labels compare equal only when formatted the same way. The number of labels
-            // is ceil((From - To) / -7). For example, with From 01-JAN and To 29-JAN, the
-            // difference is -28; divided by -7 that is 4, giving 4 labels. Each label is From plus
+            // is ceil((trunc(From,'D') - trunc(To,'D')) / -7) + 1. For example, with From 01-JAN
+            // and To 29-JAN both on a week start, the difference is -28; divided by -7 that is 4,
+            // plus 1 gives 5 labels. Each label is From plus
             // 7*(n-1) days, truncated to its week start. Bind order is {0} From, {1} To, {2} From,
             // {3} From, {4} To.
             mWidgetCompoundSQL.SelectAndFromCaluse = string.Format(@" 
@@ -294,7 +296,7 @@ namespace Velneto.RISr2.r2Dashboard.Widgets.Productivity.NumberOfStudiesPerforme
                                                                 ((select to_char( trunc( (:{2} + (rownum-1)*7),'D')  ,'DD-MON-YYYY') group_week
                                                                           from (select * 
                                                                                   from dual
-                                                                                connect by level <= ceil(  (:{3}-:{4})      /-7)       )) h)
+                                                                                connect by level <= ceil(  (trunc(:{3},'D')-trunc(:{4},'D'))      /-7) + 1       )) h)
                                                                    ) m", "FromDateFilter", "ToDateFilter", "FromDateFilter", "FromDateFilter", "ToDateFilter");
 
             // A fresh dictionary is built on each call, the same as in the monthly widget. Keys
