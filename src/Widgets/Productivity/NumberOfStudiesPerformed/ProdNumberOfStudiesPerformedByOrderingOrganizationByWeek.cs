@@ -45,8 +45,8 @@ namespace Velneto.RISr2.r2Dashboard.Widgets.Productivity.NumberOfStudiesPerforme
             // Each worklist row is cross joined with generated week starts, and a row is counted
             // only when its week_scheduled text equals group_week. Weeks with no studies still
             // appear with zero. Week starts are from + (n - 1) * 7 truncated to the week start,
-            // with ceil((from - to) / -7) rows. For example, a 20-day range gives ceil(20 / 7) = 3
-            // weeks. A single-day range gives ceil(0) = 0 rows, so that case produces no points.
+            // with (trunc(to) - trunc(from)) / 7 + 1 rows, both truncated to the week start, so
+            // every calendar week touched by the range is included. A single-day range gives 1 row.
             // Both sides use trunc(...,'D') and the 'DD-MON-YYYY' mask, and they must stay
             // identical for the string match to hold.
             mWidgetCompoundSQL.SelectAndFromCaluse = string.Format(@" 
@@ -93,7 +93,7 @@ namespace Velneto.RISr2.r2Dashboard.Widgets.Productivity.NumberOfStudiesPerforme
                                                                 ((select to_char( trunc( (:{2} + (rownum-1)*7),'D')  ,'DD-MON-YYYY') group_week
                                                                           from (select * 
                                                                                   from dual
-                                                                                connect by level <= ceil(  (:{3}-:{4})      /-7)       )) h)
+                                                                                connect by level <= ((trunc(:{3},'D')-trunc(:{4},'D'))/-7) + 1 )) h)
                                                                    ) m",
                                                                 "FromDateFilter", "ToDateFilter",
                                                                 "FromDateFilter", "FromDateFilter", "ToDateFilter");
