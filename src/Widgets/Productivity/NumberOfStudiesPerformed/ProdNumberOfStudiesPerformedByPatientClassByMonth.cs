@@ -90,7 +90,7 @@ namespace Velneto.RISr2.r2Dashboard.Widgets.Productivity.NumberOfStudiesPerforme
                                                                 ((select to_char(add_months(:{2}, (rownum-1)),'MON-YYYY') group_month
                                                                             from (select * 
                                                                                     from dual
-                                                                                connect by level <= ceil(months_between(:{3},:{4})/-1)       )) h)
+                                                                                connect by level <= ceil(months_between(trunc(:{3},'MM'),trunc(:{4},'MM'))/-1) + 1       )) h)
                                                                     ) m", "FromDateFilter", "ToDateFilter", "FromDateFilter", "FromDateFilter", "ToDateFilter");
             // The dictionary is rebuilt on every call, so filter conditions from an earlier build
             // never carry over. Each key must match a filter added in CreateFilters so the base
