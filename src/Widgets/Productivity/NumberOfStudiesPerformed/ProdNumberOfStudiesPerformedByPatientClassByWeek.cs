@@ -87,7 +87,7 @@ namespace Velneto.RISr2.r2Dashboard.Widgets.Productivity.NumberOfStudiesPerforme
                                                                 ((select to_char( trunc( (:{2} + (rownum-1)*7),'D')  ,'DD-MON-YYYY') group_week
                                                                           from (select * 
                                                                                   from dual
-                                                                                connect by level <= ceil(  (:{3}-:{4})      /-7)       )) h)
+                                                                                connect by level <= (trunc(:{3},'D') - trunc(:{4},'D'))/-7 + 1 )) h)
                                                                    ) m", "FromDateFilter", "ToDateFilter", "FromDateFilter", "FromDateFilter", "ToDateFilter");
             // The dictionary is recreated on each call, so no earlier conditions remain. Each key
             // must match a filter listed in CreateFilters for its bind value to be supplied.
