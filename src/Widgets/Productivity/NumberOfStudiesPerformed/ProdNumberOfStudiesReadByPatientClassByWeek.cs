@@ -135,7 +135,7 @@ namespace Velneto.RISr2.r2Dashboard.Widgets.Productivity.NumberOfStudiesPerforme
                                                                           ((select to_char( trunc( (:{6} + (rownum-1)*7),'D')  ,'DD-MON-YYYY') group_week
                                                                               from (select * 
                                                                                     from dual
-                                                                                   connect by level <= ceil(  (:{7}-:{8})      /-7)       )) h)
+                                                                                   connect by level <= ((trunc(:{7},'D')-trunc(:{8},'D'))/-7) + 1)) h)
                                                                           ) m",
                                                                             "FromDateFilter",
                                                                             "ToDateFilter",
