@@ -146,7 +146,7 @@ namespace Velneto.RISr2.r2Dashboard.Widgets.Productivity.PercentOfStudiesPerform
                                                                                        (select value
                                                                                           from configuration t
                                                                                          where code in ('DiscontinuedStatusKey'))
-                                                                                   ) m";
+                                                                                   AND PC.TECH_RVU is not null) m";
                 // These conditions mirror the chart conditions key for key, so a drill-down under
                 // the same filter selection covers the same rows.
                 mWidgetCompoundSQL.DrillDownWhereConditions = new Dictionary<string, string>();
