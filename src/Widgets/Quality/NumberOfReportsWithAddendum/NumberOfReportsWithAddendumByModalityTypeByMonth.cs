@@ -85,7 +85,7 @@ namespace Velneto.RISr2.r2Dashboard.Widgets.Quality.NumberOfReportsWithAddendum
                                                                       ((select to_char(add_months(:{2}, (rownum-1)),'MON-YYYY') group_month
                                                                           from (select * 
                                                                                   from dual
-                                                                                connect by level <= ceil(months_between(:{3},:{4})/-1)       )) h)
+                                                                                connect by level <= months_between(trunc(:{3},'MM'),trunc(:{4},'MM'))/-1 + 1       )) h)
                                                                       ) m",
                 "FromDateFilter", "ToDateFilter", "FromDateFilter", "FromDateFilter", "ToDateFilter");
 
