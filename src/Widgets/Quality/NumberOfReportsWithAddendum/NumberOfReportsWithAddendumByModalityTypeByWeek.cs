@@ -52,8 +52,8 @@ namespace Velneto.RISr2.r2Dashboard.Widgets.Quality.NumberOfReportsWithAddendum
             // Weeks are keyed by trunc(date,'D') formatted as DD-MON-YYYY. Both the report rows
             // and the generated week list use this same expression, so they compare equal. The
             // first day of the week follows the session's NLS territory. The number of weeks is
-            // ceil((To - From) / 7): for example, From 1 Jan and To 22 Jan give 21 / 7 = 3, so the
-            // list holds the starts of 3 weeks, 7 days apart. The sum counts each report only in
+            // (trunc(To,'D') - trunc(From,'D')) / 7 + 1: for example, From 1 Jan and To 22 Jan give
+            // 21 / 7 + 1 = 4, so the list holds the starts of 4 weeks, 7 days apart. The sum counts each report only in
             // the week it was created, so weeks without reports count 0.
             mWidgetCompoundSQL.SelectAndFromCaluse = String.Format(
                                                    @" 
@@ -71,7 +71,7 @@ namespace Velneto.RISr2.r2Dashboard.Widgets.Quality.NumberOfReportsWithAddendum
                                                                                    orders o,
                                                                                    visit v,
                                                                                    site_worklist s
-                                                                             where r.report_key = s.report_key
+                                                                             where [##RelationPlaceHolder##] r.report_key = s.report_key
                                                                                and r.is_max_version = 'Y'
                                                                                and r.addendum = 'Y'
                                                                                and sps.sps_id = s.sps_id
@@ -86,7 +86,7 @@ namespace Velneto.RISr2.r2Dashboard.Widgets.Quality.NumberOfReportsWithAddendum
                                                                               ((select to_char( trunc( (:{2} + (rownum-1)*7),'D')  ,'DD-MON-YYYY') group_week
                                                                                   from (select * 
                                                                                         from dual
-                                                                                       connect by level <= ceil(  (:{3}-:{4})      /-7)       )) h)
+                                                                                       connect by level <= (trunc(:{4},'D')-trunc(:{3},'D'))/7 + 1 )) h)
                                                                               ) m",
                 "FromDateFilter", "ToDateFilter", "FromDateFilter", "FromDateFilter", "ToDateFilter");
 
