@@ -48,9 +48,9 @@ namespace Velneto.RISr2.r2Dashboard.Widgets.Quality.NumberOfReportsWithAddendum
         {
             // The month buckets are add_months(FromDateFilter, rownum-1) rendered as 'MON-YYYY'.
             // That format must match month_report_created exactly, because the CASE compares
-            // strings, not dates. The bucket count is ceil(months_between(from, to) / -1), the
-            // month span rounded up. Example: a range of about 2.4 months gives 3 buckets, the
-            // start month and the next two.
+            // strings, not dates. The bucket count is the number of calendar months the range
+            // touches, counted between the first days of the two months. Example: the 20th to
+            // the 5th two months on gives 3 buckets, the start month and the next two.
             mWidgetCompoundSQL.SelectAndFromCaluse = string.Format(@" 
                                                             select m.group_month, (select description from order_priority op where op.priority_key = m.priority_key) name, sum( case when month_report_created=group_month then 1 else 0 end) addendum_count
                                                             from (select *
@@ -81,7 +81,7 @@ namespace Velneto.RISr2.r2Dashboard.Widgets.Quality.NumberOfReportsWithAddendum
                                                                       ((select to_char(add_months(:{2}, (rownum-1)),'MON-YYYY') group_month
                                                                           from (select * 
                                                                                   from dual
-                                                                                connect by level <= ceil(months_between(:{3},:{4})/-1)       )) h)
+                                                                                connect by level <= months_between(trunc(:{4},'MM'),trunc(:{3},'MM')) + 1       )) h)
                                                                       ) m",
                                                             "FromDateFilter",
                                                             "ToDateFilter",
