@@ -55,8 +55,8 @@ namespace Velneto.RISr2.r2Dashboard.Widgets.Quality.NumberOfReportsWithAddendum
 			// Reordering this array changes which bind lands where. Both the week buckets and
 			// week_report_created use trunc(...,'D') with the same 'DD-MON-YYYY' mask, so the
 			// string comparison in the sum depends on them staying identical. The bucket count is
-			// ceil((From - To) / -7), which equals ceil((To - From) / 7). For example, a range of
-			// 1 to 22 Jan gives ceil(21/7) = 3 rows, starting from the weeks of 1, 8 and 15 Jan.
+			// the number of weeks between the week starts of From and To, plus one, so a partial
+			// last week still gets a bucket. For example, a Wednesday to the next Tuesday gives 2 rows.
 			this.mWidgetCompoundSQL.SelectAndFromCaluse = string.Format(@" 
                                                             select m.group_week, (select description from order_priority op where op.priority_key = m.priority_key) name, sum( case when week_report_created=group_week then 1 else 0 end) addendum_count
                                                               from (select *
@@ -72,7 +72,7 @@ namespace Velneto.RISr2.r2Dashboard.Widgets.Quality.NumberOfReportsWithAddendum
                                                                                    orders o,
                                                                                    visit v,
                                                                                    site_worklist s
-                                                                             where r.report_key = s.report_key
+                                                                             where [##RelationPlaceHolder##] r.report_key = s.report_key
                                                                                and r.is_max_version = 'Y'
                                                                                and r.addendum = 'Y'
                                                                                and sps.sps_id = s.sps_id
@@ -87,7 +87,7 @@ namespace Velneto.RISr2.r2Dashboard.Widgets.Quality.NumberOfReportsWithAddendum
                                                                               ((select to_char( trunc( (:{2} + (rownum-1)*7),'D')  ,'DD-MON-YYYY') group_week
                                                                                   from (select * 
                                                                                         from dual
-                                                                                       connect by level <= ceil(  (:{3}-:{4})      /-7)       )) h)
+                                                                                       connect by level <= ceil(  (trunc(:{3},'D')-trunc(:{4},'D'))      /-7) + 1       )) h)
                                                                               ) m", new object[] { "FromDateFilter", "ToDateFilter", "FromDateFilter", "FromDateFilter", "ToDateFilter" });
 			// Keys must equal the filter identifiers, because each condition is presumably matched
 			// to its filter by that key. The bind name inside each condition is the same
