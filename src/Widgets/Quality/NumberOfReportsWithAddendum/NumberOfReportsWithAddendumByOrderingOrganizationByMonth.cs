@@ -32,11 +32,10 @@ namespace Velneto.RISr2.r2Dashboard.Widgets.Quality.NumberOfReportsWithAddendum
 
             // Latest-version addendum reports in the range are cross joined with one row per month
             // label, and the sum counts a report only where its MON-YYYY creation month equals the
-            // row's month, so empty months still show zero. The generator returns
-            // ceil(months_between(From,To)/-1) rows, which equals ceil(months_between(To,From)).
-            // For From 1 Jan and To 1 Mar that is 2 rows, JAN and FEB; for From 15 Jan and To 1
-            // Mar it is ceil(1.55) = 2. Unlike the day variant there is no +1, so the number of
-            // months covered depends on the day of month in both bounds. Month labels compare as
+            // row's month, so empty months still show zero. The generator returns one row per
+            // calendar month from the From month to the To month inclusive, comparing the bounds
+            // truncated to the first of the month; for From 15 Jan and To 1 Mar that is 3 rows,
+            // JAN, FEB and MAR. Month labels compare as
             // text, so both sides must keep the same MON-YYYY format and session language.
             mWidgetCompoundSQL.SelectAndFromCaluse = string.Format(@" 
                                                             select m.group_month, (select name from ordering_organization oo where oo.ordering_organization_key = m.ordering_organization_key) name, sum( case when month_report_created=group_month then 1 else 0 end) addendum_count
@@ -68,7 +67,7 @@ namespace Velneto.RISr2.r2Dashboard.Widgets.Quality.NumberOfReportsWithAddendum
                                                                       ((select to_char(add_months(:{2}, (rownum-1)),'MON-YYYY') group_month
                                                                           from (select * 
                                                                                   from dual
-                                                                                connect by level <= ceil(months_between(:{3},:{4})/-1)       )) h)
+                                                                                connect by level <= months_between(trunc(:{3},'MM'),trunc(:{4},'MM'))/-1 + 1       )) h)
                                                                       ) m",
                                                              "FromDateFilter", "ToDateFilter", "FromDateFilter", "FromDateFilter", "ToDateFilter");
 
