@@ -39,7 +39,8 @@ namespace Velneto.RISr2.r2Dashboard.Widgets.Quality.NumberOfReportsWithAddendum
             // gets a row, with 0 where nothing was created, for each patient class that has
             // reports. With no matching reports at all the query returns no rows. The arguments
             // are From and To for the BETWEEN, then From as the start of the month list, then From
-            // and To for its length. months_between(From, To) is negative, so dividing by -1 flips
+            // and To for its length. months_between(From, To), counted from the first day of From's
+            // month, is negative, so dividing by -1 flips
             // it. For example, 01-JAN to 01-APR gives 3 and the labels JAN, FEB and MAR. Both
             // sides use the 'MON-YYYY' format in the same session, so the string comparison agrees
             // whatever the date language is.
@@ -73,7 +74,7 @@ namespace Velneto.RISr2.r2Dashboard.Widgets.Quality.NumberOfReportsWithAddendum
                                                                       ((select to_char(add_months(:{2}, (rownum-1)),'MON-YYYY') group_month
                                                                           from (select * 
                                                                                   from dual
-                                                                                connect by level <= ceil(months_between(:{3},:{4})/-1)       )) h)
+                                                                                connect by level <= ceil(months_between(trunc(:{3},'MM'),:{4})/-1)       )) h)
                                                                       ) m", "FromDateFilter", "ToDateFilter", "FromDateFilter", "FromDateFilter", "ToDateFilter");
             // Each entry is keyed by its filter identifier and applies to the outer alias M. That
             // alias carries the raw keys, not the patient class description.
