@@ -35,9 +35,9 @@ namespace Velneto.RISr2.r2Dashboard.Widgets.Quality.NumberOfReportsWithAddendum
            
             // The week list starts at From and steps 7 days per rownum. Each step is truncated
             // with the same 'D' rule used for week_report_created, so both labels land on the same
-            // week start and compare equal as 'DD-MON-YYYY' strings. The count is ceil((From -
-            // To)/-7), the number of days divided by 7 and rounded up. For example, 01-JAN to
-            // 22-JAN is 21 days, giving 3 weeks. The arguments are From and To for the BETWEEN,
+            // week start and compare equal as 'DD-MON-YYYY' strings. The count is the number of
+            // days between the week starts of From and To divided by 7, plus 1. For example, 01-JAN
+            // to 22-JAN gives 4 weeks. The arguments are From and To for the BETWEEN,
             // From as the start, and From and To for the count. Because of the cross join, each
             // report contributes 1 only to its own week, and empty weeks still show 0 for classes
             // present elsewhere.
@@ -56,7 +56,7 @@ namespace Velneto.RISr2.r2Dashboard.Widgets.Quality.NumberOfReportsWithAddendum
                                                                                    orders o,
                                                                                    visit v,
                                                                                    site_worklist s
-                                                                             where r.report_key = s.report_key
+                                                                             where [##RelationPlaceHolder##] r.report_key = s.report_key
                                                                                and r.is_max_version = 'Y'
                                                                                and r.addendum = 'Y'
                                                                                and sps.sps_id = s.sps_id
@@ -71,7 +71,7 @@ namespace Velneto.RISr2.r2Dashboard.Widgets.Quality.NumberOfReportsWithAddendum
                                                                               ((select to_char( trunc( (:{2} + (rownum-1)*7),'D')  ,'DD-MON-YYYY') group_week
                                                                                   from (select * 
                                                                                         from dual
-                                                                                       connect by level <= ceil(  (:{3}-:{4})      /-7)       )) h)
+                                                                                       connect by level <= ceil(  (trunc(:{3},'D')-trunc(:{4},'D'))      /-7) + 1       )) h)
                                                                               ) m", "FromDateFilter", "ToDateFilter", "FromDateFilter", "FromDateFilter", "ToDateFilter");
             // The conditions refer to the outer alias M and are keyed by filter identifier.
             mWidgetCompoundSQL.WhereConditions = new Dictionary<string, string>();
