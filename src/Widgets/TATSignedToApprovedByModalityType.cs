@@ -12,7 +12,7 @@ namespace Velneto.RISr2.r2Dashboard.Widgets
 {
     /// <summary>
     /// Column chart of average hours per modality type. Each bar averages approved reports whose
-    /// order request time falls in the chosen date range.
+    /// sign1 (verified1) date falls in the chosen date range.
     /// </summary>
     public class TATSignedToApprovedByModalityType : ColumnDataChartBase
      {
@@ -53,7 +53,7 @@ namespace Velneto.RISr2.r2Dashboard.Widgets
                                                                            V.PATIENT_CLASS_KEY,
                                                                            MO.MODALITY_TYPE_KEY,
                                                                            O.PRIORITY_KEY,
-                                                                           ((R.APPROVED_DATE - O.REQUEST_DATETIME) * 24) TIME_HOURS
+                                                                           ((R.APPROVED_DATE - R.VERIFIED1_DATE) * 24) TIME_HOURS
                                                                       FROM [##TablePlaceHolder##] REPORT R,
                                                                            PPS,
                                                                            MODALITY MO,
@@ -63,12 +63,14 @@ namespace Velneto.RISr2.r2Dashboard.Widgets
                                                                      WHERE [##RelationPlaceHolder##] R.REPORT_KEY = S.REPORT_KEY
                                                                        AND PPS.PPS_KEY = S.PPS_KEY
                                                                        AND PPS.MODALITY_KEY = MO.MODALITY_KEY
+                                                                       AND R.IS_MAX_VERSION = 'Y'
                                                                        AND O.ORDER_KEY = S.ORDER_KEY
                                                                        AND V.VISIT_KEY = S.VISIT_KEY
-                                                                       AND O.REQUEST_DATETIME BETWEEN
+                                                                       AND R.VERIFIED1_DATE BETWEEN
                                                                            :{0} AND
                                                                            :{1}
-                                                                       AND R.APPROVED_DATE IS NOT NULL) M", "FromDateFilter", "ToDateFilter");
+                                                                       AND R.APPROVED_DATE IS NOT NULL
+                                                                       AND R.ADDENDUM = 'N') M", "FromDateFilter", "ToDateFilter");
            
             mWidgetCompoundSQL.WhereConditions = new Dictionary<string, string>();
             // The dictionary keys must equal the filter identifiers so each selected filter picks
