@@ -51,7 +51,7 @@ namespace Velneto.RISr2.r2Dashboard.Widgets
                                                                            V.PATIENT_CLASS_KEY,
                                                                            MO.MODALITY_TYPE_KEY,
                                                                            O.PRIORITY_KEY,
-                                                                           ((R.APPROVED_DATE - O.REQUEST_DATETIME) * 24) TIME_HOURS
+                                                                           ((R.APPROVED_DATE - R.VERIFIED1_DATE) * 24) TIME_HOURS
                                                                       FROM [##TablePlaceHolder##] REPORT R,
                                                                            PPS,
                                                                            MODALITY MO,
@@ -63,9 +63,11 @@ namespace Velneto.RISr2.r2Dashboard.Widgets
                                                                        AND PPS.MODALITY_KEY = MO.MODALITY_KEY
                                                                        AND O.ORDER_KEY = S.ORDER_KEY
                                                                        AND V.VISIT_KEY = S.VISIT_KEY
-                                                                       AND O.REQUEST_DATETIME BETWEEN
+                                                                       AND R.VERIFIED1_DATE BETWEEN
                                                                            :{0} AND
                                                                            :{1}
+                                                                       AND R.IS_MAX_VERSION = 'Y'
+                                                                       AND R.ADDENDUM = 'N'
                                                                        AND R.APPROVED_DATE IS NOT NULL) M", "FromDateFilter", "ToDateFilter");
             mWidgetCompoundSQL.WhereConditions = new Dictionary<string, string>();
             // Each key is a filter identifier, so a selected filter adds only its own clause.
