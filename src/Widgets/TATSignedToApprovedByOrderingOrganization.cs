@@ -52,7 +52,7 @@ namespace Velneto.RISr2.r2Dashboard.Widgets
                                                                            V.PATIENT_CLASS_KEY,
                                                                            MO.MODALITY_TYPE_KEY,
                                                                            O.PRIORITY_KEY,
-                                                                           ((R.APPROVED_DATE - O.REQUEST_DATETIME) * 24) TIME_HOURS
+                                                                           ((R.APPROVED_DATE - R.VERIFIED1_DATE) * 24) TIME_HOURS
                                                                       FROM [##TablePlaceHolder##] REPORT R,
                                                                            PPS,
                                                                            MODALITY MO,
@@ -64,10 +64,12 @@ namespace Velneto.RISr2.r2Dashboard.Widgets
                                                                        AND PPS.MODALITY_KEY = MO.MODALITY_KEY
                                                                        AND O.ORDER_KEY = S.ORDER_KEY
                                                                        AND V.VISIT_KEY = S.VISIT_KEY
-                                                                       AND O.REQUEST_DATETIME BETWEEN
+                                                                       AND R.IS_MAX_VERSION = 'Y'
+                                                                       AND R.VERIFIED1_DATE BETWEEN
                                                                            :{0} AND
                                                                            :{1}
-                                                                       AND R.APPROVED_DATE IS NOT NULL) M", "FromDateFilter", "ToDateFilter");
+                                                                       AND R.APPROVED_DATE IS NOT NULL
+                                                                       AND R.ADDENDUM = 'N') M", "FromDateFilter", "ToDateFilter");
 
             mWidgetCompoundSQL.WhereConditions = new Dictionary<string, string>();
             // The keys are the filter identifiers, so the clause used is the one for the selected
