@@ -6,8 +6,8 @@ namespace Velneto.RISr2.r2Dashboard.Widgets
 {
     /// <summary>
     /// Column chart of the average hours per organisation structure unit. The main query and the
-    /// drill-down query build their hours from different columns and filter on different dates, so
-    /// a bar and its drill-down list can cover different reports.
+    /// drill-down query build their hours from the same columns and filter on the same dates, so
+    /// a bar and its drill-down list cover the same reports.
     /// </summary>
     public class TATSignedToApprovedByOrgStructure : BaseWidgets.ColumnDataChartBase
     {
@@ -41,7 +41,7 @@ namespace Velneto.RISr2.r2Dashboard.Widgets
                                                                            V.PATIENT_CLASS_KEY,
                                                                            MO.MODALITY_TYPE_KEY,
                                                                            O.PRIORITY_KEY,
-                                                                           ((R.APPROVED_DATE - O.REQUEST_DATETIME) * 24) TIME_HOURS
+                                                                           ((R.APPROVED_DATE - R.VERIFIED1_DATE) * 24) TIME_HOURS
                                                                       FROM [##TablePlaceHolder##] REPORT R,
                                                                            PPS,
                                                                            MODALITY MO,
@@ -51,12 +51,14 @@ namespace Velneto.RISr2.r2Dashboard.Widgets
                                                                      WHERE [##RelationPlaceHolder##] R.REPORT_KEY = S.REPORT_KEY
                                                                        AND PPS.PPS_KEY = S.PPS_KEY
                                                                        AND PPS.MODALITY_KEY = MO.MODALITY_KEY
+                                                                       AND R.IS_MAX_VERSION = 'Y'
                                                                        AND O.ORDER_KEY = S.ORDER_KEY
                                                                        AND V.VISIT_KEY = S.VISIT_KEY
-                                                                       AND O.REQUEST_DATETIME BETWEEN
+                                                                       AND R.VERIFIED1_DATE BETWEEN
                                                                            :{0} AND
                                                                            :{1}
-                                                                       AND R.APPROVED_DATE IS NOT NULL) M", FromDateFilter.Identifier, ToDateFilter.Identifier);
+                                                                       AND R.APPROVED_DATE IS NOT NULL
+                                                                       AND R.ADDENDUM = 'N') M", FromDateFilter.Identifier, ToDateFilter.Identifier);
 
             mWidgetCompoundSQL.WhereConditions = new Dictionary<string, string>();
 
