@@ -33,12 +33,10 @@ namespace Velneto.RISr2.r2Dashboard.Widgets.Quality.NumberOfReportsWithAddendum
         {
             // Each report's week is the start of its week from trunc(date,'D'), which depends on
             // the session territory; the generated labels use the same trunc, so both sides agree.
-            // The generator makes ceil((From-To)/-7) rows, one per 7 days from From, so a 14-day
-            // range gives 2 weeks and a 15-day range gives 3. When From is not the first day of a
+            // The generator makes one row per calendar week from From's week to To's week, so a
+            // Saturday to the next Monday gives 2 weeks. When From is not the first day of a
             // week, the first generated label is still that week's start, so reports from its
-            // earlier days are counted too. Unlike the day and month queries, this inner select
-            // has no [##RelationPlaceHolder##] before its where conditions, though the drill-down
-            // below does.
+            // earlier days are counted too.
             mWidgetCompoundSQL.SelectAndFromCaluse = string.Format(@" 
                                                             select m.group_week, (select name from ordering_organization oo where oo.ordering_organization_key = m.ordering_organization_key) name, sum( case when week_report_created=group_week then 1 else 0 end) addendum_count
                                                               from (select *
@@ -54,7 +52,7 @@ namespace Velneto.RISr2.r2Dashboard.Widgets.Quality.NumberOfReportsWithAddendum
                                                                                    orders o,
                                                                                    visit v,
                                                                                    site_worklist s
-                                                                             where r.report_key = s.report_key
+                                                                             where [##RelationPlaceHolder##] r.report_key = s.report_key
                                                                                and r.is_max_version = 'Y'
                                                                                and r.addendum = 'Y'
                                                                                and sps.sps_id = s.sps_id
@@ -69,7 +67,7 @@ namespace Velneto.RISr2.r2Dashboard.Widgets.Quality.NumberOfReportsWithAddendum
                                                                               ((select to_char( trunc( (:{2} + (rownum-1)*7),'D')  ,'DD-MON-YYYY') group_week
                                                                                   from (select * 
                                                                                         from dual
-                                                                                       connect by level <= ceil(  (:{3}-:{4})      /-7)       )) h)
+                                                                                       connect by level <= ceil(  (trunc(:{3},'D')-trunc(:{4},'D'))      /-7) + 1       )) h)
                                                                               ) m",
                                                              "FromDateFilter", "ToDateFilter", "FromDateFilter", "FromDateFilter", "ToDateFilter");
 
