@@ -135,7 +135,7 @@ namespace Velneto.RISr2.r2Dashboard.Widgets.Productivity.NumberOfStudiesPerforme
                                                                           ((select to_char(add_months(:{6}, (rownum-1)),'MON-YYYY') group_month
                                                                               from (select * 
                                                                                       from dual
-                                                                                    connect by level <= ceil(months_between(:{7},:{8})/-1)       )) h)
+                                                                                    connect by level <= months_between(trunc(:{8},'MM'),trunc(:{7},'MM')) + 1       )) h)
                                                                           ) m",
                                                                        "FromDateFilter",
                                                                        "ToDateFilter",
