@@ -60,7 +60,7 @@ namespace Velneto.RISr2.r2Dashboard.Widgets
                                                                      where [##RelationPlaceHolder##] o.order_key = s.order_key
                                                                        and v.visit_key = s.visit_key
                                                                        and s.scheduled_date is null
-                                                                       and o.request_datetime between 
+                                                                       and trunc(o.request_datetime) between 
                                                                             :{2} AND
                                                                             :{3}
                                                                        ) m", "FromDateFilter", "ToDateFilter", "FromDateFilter", "ToDateFilter");
@@ -111,7 +111,7 @@ namespace Velneto.RISr2.r2Dashboard.Widgets
                                                                              where [##RelationPlaceHolder##] o.order_key = s.order_key
                                                                                and v.visit_key = s.visit_key
                                                                                and s.scheduled_date is null
-                                                                               and o.request_datetime between 
+                                                                               and trunc(o.request_datetime) between 
                                                                                     :{2} AND
                                                                                     :{3}
                                                                             ) m", "FromDateFilter", "ToDateFilter", "FromDateFilter", "ToDateFilter");
