@@ -42,7 +42,7 @@ namespace Velneto.RISr2.r2Dashboard.Widgets
         {
             // The union covers two cases. Scheduled entries are dated by trunc(scheduled_date), so
             // the time of day is ignored. Unscheduled entries, with scheduled_date null, are dated
-            // by the order's request_datetime and get a null modality type. Because the union
+            // by trunc(request_datetime) and get a null modality type. Because the union
             // removes duplicate rows, site_worklist_key is kept in the select list so that
             // separate entries are never merged. count(0) counts the remaining rows per group.
             mWidgetCompoundSQL.SelectAndFromCaluse = string.Format(@"select (select description from modality_type mt where mt.modality_type_key = m.modality_type_key) descr, count(0) status_count 
@@ -67,7 +67,7 @@ namespace Velneto.RISr2.r2Dashboard.Widgets
                                                                      where [##RelationPlaceHolder##] o.order_key = s.order_key
                                                                        and v.visit_key = s.visit_key
                                                                        and s.scheduled_date is null
-                                                                       and o.request_datetime between 
+                                                                       and trunc(o.request_datetime) between 
                                                                             :{2} AND
                                                                             :{3}
                                                                        ) m", "FromDateFilter", "ToDateFilter", "FromDateFilter", "ToDateFilter");
@@ -114,7 +114,7 @@ namespace Velneto.RISr2.r2Dashboard.Widgets
                                                                              where [##RelationPlaceHolder##] o.order_key = s.order_key
                                                                                and v.visit_key = s.visit_key
                                                                                and s.scheduled_date is null
-                                                                               and o.request_datetime between 
+                                                                               and trunc(o.request_datetime) between 
                                                                                     :{2} AND
                                                                                     :{3}
                                                                             ) m", "FromDateFilter", "ToDateFilter", "FromDateFilter", "ToDateFilter");
