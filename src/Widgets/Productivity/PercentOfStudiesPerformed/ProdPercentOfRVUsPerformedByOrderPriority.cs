@@ -138,7 +138,7 @@ namespace Velneto.RISr2.r2Dashboard.Widgets.Productivity.PercentOfStudiesPerform
                                                                                        (select value
                                                                                           from configuration t
                                                                                          where code in ('DiscontinuedStatusKey'))
-                                                                                   ) m";
+                                                                                   AND PC.TECH_RVU is not null) m";
                 // These drill-down conditions repeat the chart conditions, so the listed items
                 // follow the active filter selection.
                 mWidgetCompoundSQL.DrillDownWhereConditions = new Dictionary<string, string>();
