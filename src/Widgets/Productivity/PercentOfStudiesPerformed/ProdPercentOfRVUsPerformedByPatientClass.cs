@@ -155,9 +155,8 @@ namespace Velneto.RISr2.r2Dashboard.Widgets.Productivity.PercentOfStudiesPerform
             // at run time.
             mWidgetCompoundSQL.GroupByClause = $@"GROUP BY M.PATIENT_CLASS_KEY";
 
-            // The drill-down returns worklist keys for the rows behind the chart. It has no
-            // TECH_RVU not-null condition, so it can list entries whose items carry no RVU and
-            // which the chart itself leaves out.
+            // The drill-down returns worklist keys for the rows behind the chart. Like the chart,
+            // it keeps only items that carry a TECH_RVU.
             mWidgetCompoundSQL.DrillDownSelectAndFromClause = $@"select site_worklist_key
                                                                           from (select [##ColumnPlaceHolder##] s.site_worklist_key,
                                                                                        s.org_structure_key, o.ordering_organization_key, v.patient_class_key, mo.modality_type_key, mo.modality_key, mo.description descr, o.priority_key, sps.body_part_key, pps.pps_key, pi.procedure_code_key, 
@@ -195,7 +194,7 @@ namespace Velneto.RISr2.r2Dashboard.Widgets.Productivity.PercentOfStudiesPerform
                                                                                        (select value
                                                                                           from configuration t
                                                                                          where code in ('DiscontinuedStatusKey'))
-                                                                                   ) m";
+                                                                                   AND PC.TECH_RVU is not null) m";
 
             // The drill-down conditions mirror WhereConditions key for key. A filter added to one
             // dictionary and not the other makes the drill-down list disagree with the slice.
