@@ -169,7 +169,7 @@ namespace Velneto.RISr2.r2Dashboard.Widgets.Productivity.PercentOfStudiesPerform
                                                                                        (select value
                                                                                           from configuration t
                                                                                          where code in ('DiscontinuedStatusKey'))
-                                                                                   ) m", "FromDateFilter", "ToDateFilter");
+                                                                                   AND PC.TECH_RVU is not null) m", "FromDateFilter", "ToDateFilter");
 
 			// Mirrors WhereConditions so the drill-down list is narrowed by the same filter values
 			// as the chart.
