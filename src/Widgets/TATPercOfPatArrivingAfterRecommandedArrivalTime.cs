@@ -201,6 +201,7 @@ namespace Velneto.RISr2.r2Dashboard.Widgets
                                                                                                    and h.site_worklist_key = s.site_worklist_key
                                                                                                    and h.status_key = c.value
                                                                                                    and c.code = 'ArrivedStatusKey'             -- Arrived
+                                                                                                   and not exists (select 1 from worklist_status_history h2 where h2.site_worklist_key = h.site_worklist_key and h2.status_key = h.status_key and (h2.status_time < h.status_time or (h2.status_time = h.status_time and h2.rowid < h.rowid)))
                                                                                                    and h.status_time between 
                                                                                                     :{2} AND
                                                                                                     :{3}
