@@ -51,9 +51,9 @@ namespace Velneto.RISr2.r2Dashboard.BaseWidgets
                 Series.Clear();
                 DataTable data = (DataTable)value;
 
-                // Adds a column to the caller's table, so setting the same table twice throws on
-                // the duplicate column name.
-                data.Columns.Add("DATE_SORTER", typeof(DateTime));
+                // Adds a column to the caller's table once; setting the same table again reuses it.
+                if (!data.Columns.Contains("DATE_SORTER"))
+                    data.Columns.Add("DATE_SORTER", typeof(DateTime));
                 foreach (DataRow row in data.Rows)
                 {
                     row["DATE_SORTER"] = GenerateDateFromString(row[0].ToString());
