@@ -100,7 +100,7 @@ namespace Velneto.RISr2.r2Dashboard.Filters
         public WidgetFilterData GetFilterData()
         {
             // The count of mDataSource includes the blanks row when it is present.
-            var allValuesIncluded = mDataSource.Rows.Count != ((List<object>)Value).Count;
+            var includeFilter = mDataSource.Rows.Count != ((List<object>)Value).Count;
             Dictionary<object, string> displayTexts = new Dictionary<object, string>();
             var selectedRows = Rows.Where(row => (bool)row.Cells["Selected"].Value).ToArray();
             foreach (var row in selectedRows)
@@ -109,7 +109,7 @@ namespace Velneto.RISr2.r2Dashboard.Filters
                 // text cannot both be checked.
                 displayTexts.Add(row.Cells[mValueMember].Value, row.Cells[mDisplayMember].Value.ToString());
             }
-            var wfd = new WidgetFilterData(mIdentifier, WidgetType, (List<object>)Value, allValuesIncluded, displayTexts);
+            var wfd = new WidgetFilterData(mIdentifier, WidgetType, (List<object>)Value, includeFilter, displayTexts);
             // Copied only when all three are set; none of them is set in this class.
             if (mCustomColumnParentTable != null && mCustomColumnName != null && mPrimaryKeyColumnName != null)
             {

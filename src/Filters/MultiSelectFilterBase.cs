@@ -163,9 +163,9 @@ namespace Velneto.RISr2.r2Dashboard.Filters
 
             // True when only part of the table is selected, e.g. 3 of 12 rows. False when all 12
             // are selected or no data source is set.
-            Boolean isFilterByAllData = (mMultiSelectCtr.DataSource != null) ? !(mMultiSelectCtr.DataSource.Rows.Count == values.Count) : false;
+            Boolean includeFilter = (mMultiSelectCtr.DataSource != null) ? !(mMultiSelectCtr.DataSource.Rows.Count == values.Count) : false;
 
-            WidgetFilterData wfd = new WidgetFilterData(mIdentifier, this.WidgetType, values, isFilterByAllData, aInfo);
+            WidgetFilterData wfd = new WidgetFilterData(mIdentifier, this.WidgetType, values, includeFilter, aInfo);
 	        return wfd;
 		}
 

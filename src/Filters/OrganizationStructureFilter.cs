@@ -102,8 +102,8 @@ namespace Velneto.RISr2.r2Dashboard.Filters
             }
 
             // True when only some units are selected, e.g. 4 of 20. False when every row matches.
-            Boolean isFilterByAllData = !(selectedOrgUnitDataRows.Length == dataTableOfAllOrgUnits.Rows.Count);
-            WidgetFilterData wfd = new WidgetFilterData(Identifier, this.WidgetType, values, isFilterByAllData, aInfo);
+            Boolean includeFilter = !(selectedOrgUnitDataRows.Length == dataTableOfAllOrgUnits.Rows.Count);
+            WidgetFilterData wfd = new WidgetFilterData(Identifier, this.WidgetType, values, includeFilter, aInfo);
             
             return wfd;
         }
