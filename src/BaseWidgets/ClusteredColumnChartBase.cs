@@ -42,12 +42,11 @@ namespace Velneto.RISr2.r2Dashboard.BaseWidgets
             get { return mDataSource.Copy(); }
             set
             {
-                DataTable dt = (DataTable)value;
                 // The stored table is the same instance passed to CreateClusteredColumnChart, so
                 // the DATE_SORTER column added there also appears in mDataSource.
                 mDataSource = (DataTable)value;
 
-                CreateClusteredColumnChart(dt);
+                CreateClusteredColumnChart(mDataSource);
                 
                 // Axes is rebuilt with the x axis added before the y axis, so index 0 is the
                 // category axis and index 1 is the numeric axis.

@@ -61,14 +61,11 @@ namespace Velneto.RISr2.r2Dashboard.BaseWidgets
             get { return mDataSource.Copy(); }
             set
             {
-                DataTable dt = (DataTable)value;
                 // The column rename in CreateColumnChart also changes this stored table, because
                 // it is the same instance.
                 mDataSource = (DataTable)value;
 
-                UltraLegend legend = new UltraLegend();
-
-                CreateColumnChart(dt);
+                CreateColumnChart(mDataSource);
                 
                 Axes[0].LabelTextColor = mLabelColor;
                 Axes[1].LabelTextColor = mLabelColor;

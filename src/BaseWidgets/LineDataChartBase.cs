@@ -38,10 +38,8 @@ namespace Velneto.RISr2.r2Dashboard.BaseWidgets
             set
             {
                 // Any value that is not a DataTable throws InvalidCastException here.
-                DataTable dataSource = (DataTable)value;
                 this.mDataSource = (DataTable)value;
-                UltraLegend legend = new UltraLegend();
-                CreateLineChart(dataSource);
+                CreateLineChart(mDataSource);
                 // Axes are rebuilt by CreateLineChart, so label colours must be reapplied after
                 // it, not before.
                 Axes[0].LabelTextColor = mLabelColor;

@@ -140,8 +140,8 @@ namespace Velneto.RISr2.r2Dashboard.BaseWidgets
                 // it whatever case the query used.
                 table.Columns[1].ColumnName = table.Columns[1].ColumnName.ToUpper();
                 this.ReplaceNullValuesWithString(table, this.LabelMemberPath);
-                ((DataTable)value).DefaultView.Sort = string.Format("{0} DESC", ValueMemberPath);
-                base.DataSource = ((DataTable)value).DefaultView.ToTable();
+                table.DefaultView.Sort = string.Format("{0} DESC", ValueMemberPath);
+                base.DataSource = table.DefaultView.ToTable();
                 // Widget property values are reapplied after every rebind so the chart keeps the
                 // user's slider settings for threshold, font size and label extent.
                 ApplyAppearanceProperties();

@@ -104,14 +104,14 @@ namespace Velneto.RISr2.r2Dashboard.BaseWidgets
                     // Only the first cell of the first row is read. A database null is shown as 0.
                     if ((dt.Rows[0][0] == DBNull.Value))
                     {
-                        RealValue = (object)0;
+                        RealValue = 0;
                         ultraRadialGauge1.Value = Convert.ToDouble(DisplayValue);
                         SetValueLabel(Convert.ToDouble(RealValue));
                     }
                     else
                     {
                         // The cell is converted to double, so any numeric type is read.
-                        RealValue = (object)Convert.ToDouble(dt.Rows[0][0]);
+                        RealValue = Convert.ToDouble(dt.Rows[0][0]);
                         ultraRadialGauge1.Value = Convert.ToDouble(DisplayValue);
                         SetValueLabel(Convert.ToDouble(RealValue));
                     }

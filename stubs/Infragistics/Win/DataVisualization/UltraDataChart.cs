@@ -31,9 +31,4 @@ namespace Infragistics.Win.DataVisualization
 
         public Rectangle WindowRect { get; private set; }
     }
-
-    /// <summary>A legend for a chart's series.</summary>
-    public class UltraLegend : Control
-    {
-    }
 }
