@@ -82,9 +82,9 @@ namespace Velneto.RISr2.r2Dashboard.BaseWidgets
                    row["DATE_SORTER"] = GenerateDateFromString(row[0].ToString());
                 }
 
-                // This needs a column literally named "name". Sorting puts series in descending
-                // name order and each series' points in ascending date order.
-                ourTableResult.DefaultView.Sort = "name DESC, DATE_SORTER ASC";
+                // Sorting on column 1 puts series in descending name order and each series'
+                // points in ascending date order.
+                ourTableResult.DefaultView.Sort = ourTableResult.Columns[1].ColumnName + " DESC, DATE_SORTER ASC";
 
                 // From here on, the code works on a sorted copy rather than the caller's table.
                 ourTableResult = ourTableResult.DefaultView.ToTable();

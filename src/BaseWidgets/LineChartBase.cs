@@ -61,16 +61,16 @@ namespace Velneto.RISr2.r2Dashboard.BaseWidgets
 
                 // Sorting by name groups each series together and orders its points by date, so a
                 // year like 2019 sorts as 1 Jan 2019 among full dates.
-                data.DefaultView.Sort = "name DESC, DATE_SORTER ASC";
+                data.DefaultView.Sort = data.Columns[1].ColumnName + " DESC, DATE_SORTER ASC";
                 DataTable tmpData = data.DefaultView.ToTable();
-                string currentName = string.Empty;
+                string currentName = null;
                 NumericTimeSeries lineseries = new NumericTimeSeries();
 
                 foreach (DataRow row in tmpData.Rows)
                 {
-                    // Column 0 is the period, column 1 the name and column 2 the value; an empty
-                    // name cannot start a series on its own.
-                    if (currentName == string.Empty)
+                    // Column 0 is the period, column 1 the name and column 2 the value; rows with
+                    // an empty name form one series of their own.
+                    if (currentName == null)
                     {
                         lineseries = new NumericTimeSeries();
                         currentName = row[1].ToString();

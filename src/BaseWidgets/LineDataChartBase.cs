@@ -50,8 +50,8 @@ namespace Velneto.RISr2.r2Dashboard.BaseWidgets
         }
 
         /// <summary>
-        /// Expects column 0 to hold a date string, column 1 the category and a column named "name"
-        /// for sorting; a "Value" member is read by each series.
+        /// Expects column 0 to hold a date string and column 1 the category, which also sorts the
+        /// rows; a "Value" member is read by each series.
         /// </summary>
         void CreateLineChart(DataTable ourTableResult)
         {
@@ -80,7 +80,7 @@ namespace Velneto.RISr2.r2Dashboard.BaseWidgets
             }
                 
             //sort ourtable il ordine decrescente di nome e ascendente di data
-            ourTableResult.DefaultView.Sort = "name DESC, DATE_SORTER ASC";
+            ourTableResult.DefaultView.Sort = ourTableResult.Columns[1].ColumnName + " DESC, DATE_SORTER ASC";
             // The sort lives only in DefaultView; ToTable materialises it so rows are read in
             // sorted order below.
             ourTableResult = ourTableResult.DefaultView.ToTable();

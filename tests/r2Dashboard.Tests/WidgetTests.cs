@@ -92,6 +92,11 @@ namespace r2Dashboard.Tests
             Assert.Same(mr, ((CategoryXAxis)widget.Axes[0]).DataSource);
             Assert.Equal(widget.Series.Select(s => s.Title), widget.LegendItems.Select(l => l.SeriesTitle));
             Assert.Equal(widget.Series.Select(s => ((SolidColorBrush)s.ActualBrush).Color), widget.LegendItems.Select(l => l.Color));
+
+            widget.DataSource = Table(new[] { "group_day", "descr", "performed_count" }, new[] { typeof(string), typeof(string), typeof(double) },
+                new object[] { "09-JAN-2024", "CT", 4.0 },
+                new object[] { "09-JAN-2024", "MR", 1.0 });
+            Assert.Equal(new[] { "MR", "CT" }, widget.Series.Select(s => s.Title));
         }
 
         [Fact]
@@ -114,6 +119,11 @@ namespace r2Dashboard.Tests
             Assert.Equal(new[] { 20.0, 50.0, 80.0 }, points.Select(p => p.Value));
             Assert.Equal(new[] { "MR", "CT" }, widget.LegendItems.Select(l => l.SeriesTitle));
             Assert.Equal(((SolidColorBrush)ct.ActualBrush).Color, widget.LegendItems[1].Color);
+
+            widget.DataSource = Table(new[] { "hour_scheduled", "descr", "modality_utilization" }, new[] { typeof(decimal), typeof(string), typeof(double) },
+                new object[] { 8m, "CT", 20.0 },
+                new object[] { 8m, "MR", 10.0 });
+            Assert.Equal(new[] { "MR", "CT" }, widget.Series.Select(s => s.Title));
         }
 
         [Fact]
