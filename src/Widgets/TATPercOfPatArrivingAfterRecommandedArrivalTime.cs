@@ -37,99 +37,65 @@ namespace Velneto.RISr2.r2Dashboard.Widgets
 
         protected override void CreateWidgetSQL()
         {
-            mWidgetCompoundSQL.SelectAndFromCaluse = string.Format(@"select nvl( round(((sum(case when time_minutes > duration then 1 else 0 end) / count(0))*100),1) ,0) percent_longer
-                                                              from (select *
-                                                                      from (select [##ColumnPlaceHolderOnlyName##] org_structure_key, ordering_organization_key, patient_class_key, modality_type_key, priority_key, start_time,
-                                                                                   nvl(end_time, end_status_time) end_time, duration, technologist,
-                                                                                   ( ( nvl(end_time, end_status_time) - start_time )*24*60) time_minutes
-                                                                              from (select [##ColumnPlaceHolder##] s.org_structure_key, s.ordering_organization_key, v.patient_class_key, mo.modality_type_key, o.priority_key,
-                                                                                           pps.start_datetime start_time, pps.end_datetime end_time, sc.duration,
-                                                                                           (select min(status_time) status_time
-                                                                                              from worklist_status_history h,
-                                                                                                   configuration c
-                                                                                             where h.site_worklist_key = s.site_worklist_key
-                                                                                               and h.status_key = c.value
-                                                                                               and code = 'ExamDoneStatusKey'          -- Completed
-                                                                                              group by h.site_worklist_key) end_status_time,
-                                                                                           (select resource_id_key
-                                                                                              from pps_person_reference ppr
-                                                                                             where ppr.pps_key = pps.pps_key
-                                                                                               and ppr.person_reference_type_key in
-                                                                                                   (select person_reference_type_key
-                                                                                                      from person_reference_type
-                                                                                                     where resource_role_key in
-                                                                                                           (select value
-                                                                                                              from configuration
-                                                                                                             where code = 'TechnologistRoleKey'))
-                                                                                               and rownum = 1) technologist
-                                                                                      from [##TablePlaceHolder##] modality mo,
-                                                                                           sps,
-                                                                                           pps,
-                                                                                           sps_code sc,
-                                                                                           orders o,
-                                                                                           visit v,
-                                                                                           site_worklist s
-                                                                                     where [##RelationPlaceHolder##] sps.sps_id = s.sps_id
-                                                                                       and pps.pps_key = s.pps_key
-                                                                                       and sps.sps_code_key = sc.sps_code_key
-                                                                                       and sps.modality_key = mo.modality_key
-                                                                                       and o.order_key = s.order_key
-                                                                                       and v.visit_key = s.visit_key
-                                                                                       and pps.start_datetime between 
-                                                                                                :{0} AND
-                                                                                                :{1}
-                                                                                    )
-                                                                            union all
-                                                                            select [##ColumnPlaceHolderOnlyName##] org_structure_key, ordering_organization_key, patient_class_key, modality_type_key, priority_key, start_time,
-                                                                                   nvl(end_time, end_status_time) end_time, duration, technologist,
-                                                                                   ( ( nvl(end_time, end_status_time) - start_time )*24*60) time_minutes
-                                                                              from (select [##ColumnPlaceHolder##] s.org_structure_key, s.ordering_organization_key, v.patient_class_key, mo.modality_type_key, o.priority_key,
-                                                                                           h.status_time start_time, pps.end_datetime end_time, sc.duration,
-                                                                                           (select min(status_time) status_time
-                                                                                              from worklist_status_history h,
-                                                                                                   configuration c
-                                                                                             where h.site_worklist_key = s.site_worklist_key
-                                                                                               and h.status_key = c.value
-                                                                                               and code = 'ExamDoneStatusKey'          -- Completed
-                                                                                              group by h.site_worklist_key) end_status_time,
-                                                                                           (select resource_id_key
-                                                                                              from pps_person_reference ppr
-                                                                                             where ppr.pps_key = pps.pps_key
-                                                                                               and ppr.person_reference_type_key in
-                                                                                                   (select person_reference_type_key
-                                                                                                      from person_reference_type
-                                                                                                     where resource_role_key in
-                                                                                                           (select value
-                                                                                                              from configuration
-                                                                                                             where code = 'TechnologistRoleKey'))
-                                                                                               and rownum = 1) technologist
-                                                                                      from [##TablePlaceHolder##] modality mo,
-                                                                                           sps,
-                                                                                           pps,
-                                                                                           sps_code sc,
-                                                                                           orders o,
-                                                                                           visit v,
-                                                                                           site_worklist s,
-                                                                                           worklist_status_history h,
-                                                                                           configuration c
-                                                                                     where [##RelationPlaceHolder##] sps.sps_id = s.sps_id
-                                                                                       and pps.pps_key = s.pps_key
-                                                                                       and sps.sps_code_key = sc.sps_code_key
-                                                                                       and sps.modality_key = mo.modality_key
-                                                                                       and o.order_key = s.order_key
-                                                                                       and v.visit_key = s.visit_key
-                                                                                       and pps.start_datetime is null
-                                                                                       and h.site_worklist_key = s.site_worklist_key
-                                                                                       and h.status_key = c.value
-                                                                                       and c.code = 'InProgressStatusKey'          -- In Progress (Started)
-                                                                                       and h.status_time between 
-                                                                                                :{2} AND
-                                                                                                :{3}
-                                                                                    )
-                                                                                  ) n
-                                                                     where n.start_time < n.end_time
-                                                                       and n.time_minutes <= 8*60) m",
-                                                     DashboardHelper.FromDateFilter, DashboardHelper.ToDateFilter, DashboardHelper.FromDateFilter, DashboardHelper.ToDateFilter
+            // The percentage counts the arrivals later than patient_arrive_minutes_before minutes
+            // ahead of the scheduled start, among the rows that the drill-down lists.
+            mWidgetCompoundSQL.SelectAndFromCaluse = string.Format(@"select nvl( round(((sum(case when time_minutes_early < patient_arrive_minutes_before then 1 else 0 end) / count(0))*100),1) ,0) percent_late
+                                                                          from (select *
+                                                                                  from (select [##ColumnPlaceHolderOnlyName##] site_worklist_key, org_structure_key, ordering_organization_key, patient_class_key, modality_type_key, priority_key, scheduled_date,
+                                                                                               patient_arrived_date arrived_date,
+                                                                                               ( ( scheduled_date - nvl(queue_time,patient_arrived_date) )*24*60) time_minutes_early,
+                                                                                               patient_arrive_minutes_before
+                                                                                          from (select [##ColumnPlaceHolder##] s.site_worklist_key,
+                                                                                                       s.org_structure_key, s.ordering_organization_key, v.patient_class_key, mo.modality_type_key, o.priority_key,
+                                                                                                       sps.patient_arrived_date, sps.start_datetime scheduled_date, null queue_time, 5 patient_arrive_minutes_before  -- TEMP
+                                                                                                  from [##TablePlaceHolder##] modality mo,
+                                                                                                       sps,
+                                                                                                       sps_code sc,
+                                                                                                       orders o,
+                                                                                                       visit v,
+                                                                                                       site_worklist s
+                                                                                                 where [##RelationPlaceHolder##] sps.sps_id = s.sps_id
+                                                                                                   and sps.sps_code_key = sc.sps_code_key
+                                                                                                   and sps.modality_key = mo.modality_key
+                                                                                                   and o.order_key = s.order_key
+                                                                                                   and v.visit_key = s.visit_key
+                                                                                                   and sps.patient_arrived_date between 
+                                                                                                    :{0} AND
+                                                                                                    :{1}
+                                                                                                )
+                                                                                        union all
+                                                                                        select [##ColumnPlaceHolderOnlyName##] site_worklist_key, org_structure_key, ordering_organization_key, patient_class_key, modality_type_key, priority_key, scheduled_date,
+                                                                                               arrived_status_time arrived_date,
+                                                                                               ( ( scheduled_date - arrived_status_time )*24*60) time_minutes_early,
+                                                                                               patient_arrive_minutes_before
+                                                                                          from (select [##ColumnPlaceHolder##] s.site_worklist_key,
+                                                                                                       s.org_structure_key, s.ordering_organization_key, v.patient_class_key, mo.modality_type_key, o.priority_key,
+                                                                                                       h.status_time arrived_status_time, sps.start_datetime scheduled_date, null queue_time, 5 patient_arrive_minutes_before  -- TEMP
+                                                                                                  from [##TablePlaceHolder##] modality mo,
+                                                                                                       sps,
+                                                                                                       sps_code sc,
+                                                                                                       orders o,
+                                                                                                       visit v,
+                                                                                                       site_worklist s,
+                                                                                                       worklist_status_history h,
+                                                                                                       configuration c
+                                                                                                 where [##RelationPlaceHolder##] sps.sps_id = s.sps_id
+                                                                                                   and sps.sps_code_key = sc.sps_code_key
+                                                                                                   and sps.modality_key = mo.modality_key
+                                                                                                   and o.order_key = s.order_key
+                                                                                                   and v.visit_key = s.visit_key
+                                                                                                   and sps.patient_arrived_date is null
+                                                                                                   and h.site_worklist_key = s.site_worklist_key
+                                                                                                   and h.status_key = c.value
+                                                                                                   and c.code = 'ArrivedStatusKey'             -- Arrived
+                                                                                                   and not exists (select 1 from worklist_status_history h2 where h2.site_worklist_key = h.site_worklist_key and h2.status_key = h.status_key and (h2.status_time < h.status_time or (h2.status_time = h.status_time and h2.rowid < h.rowid)))
+                                                                                                   and h.status_time between 
+                                                                                                    :{2} AND
+                                                                                                    :{3}
+                                                                                                )
+                                                                                              ) n
+                                                                                 where n.scheduled_date+8/24 > n.arrived_date
+                                                                                ) m", DashboardHelper.FromDateFilter, DashboardHelper.ToDateFilter, DashboardHelper.FromDateFilter, DashboardHelper.ToDateFilter
                                                     );
 
             // Keys must equal identifiers from CreateFilters. Each ":identifier" bind gets the
